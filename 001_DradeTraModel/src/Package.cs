@@ -19,6 +19,11 @@ namespace DradeTra.Model
         public static bool IsDesignMode { get; set; }
 
         /// <summary>
+        /// Address the update check asks for the product list; read each time the check runs.
+        /// </summary>
+        public static string UpdateAddress { get; set; } = "https://www.updates.example/wp-json/info/v1/versions";
+
+        /// <summary>
         /// Delegates to the board provider, so BoardProvider must be set first.
         /// </summary>
         internal static IPeripheralCentral GetBoardAdapter()

@@ -23,7 +23,7 @@ namespace QuateDex.BLE.Winapi
         private bool disposed;
 
         public bool IsScanning { get; private set; }
-        public AdapterStatus Status => AdapterStatus.Available;
+        public AdapterStatus Status => AdapterStatus.PoweredOn;
         public IReadOnlyList<IDevice> Devices { get { lock (lockThis) { return devices; } } }
 
         public event DevicesChangedEventHandler DevicesDiscovered;

@@ -51,7 +51,7 @@ namespace QuateDex.BLE.Winapi
                 if (impl.IsIndicatable) properties |= CharacteristicProperties.Indicate;
                 if (impl.IsNotifiable) properties |= CharacteristicProperties.Notify;
                 if (impl.IsReadable) properties |= CharacteristicProperties.Read;
-                if (impl.IsWritableWithoutResponse) properties |= CharacteristicProperties.WriteWithoutResponse;
+                if (impl.IsWritableWithoutResponse) properties |= CharacteristicProperties.WriteNoResponse;
                 return properties;
             }
         }

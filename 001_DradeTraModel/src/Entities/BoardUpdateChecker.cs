@@ -40,7 +40,7 @@ namespace DradeTra.Model.Entities
         {
             using (var client = new HttpClient())
             {
-                using (var result = await client.GetAsync(requestUri))
+                using (var result = await client.GetAsync(Package.UpdateAddress))
                 {
                     if (result.IsSuccessStatusCode)
                     {
@@ -79,7 +79,6 @@ namespace DradeTra.Model.Entities
         private void NotifyPropertyChanged(string propertyName) => 
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         
-        private const string requestUri = "https://www.updates.example/wp-json/info/v1/versions";
         private const string suiteName = "Ralberel Glove suite";
         private const string firmwareName = "RalberelGlove Firmware";
         

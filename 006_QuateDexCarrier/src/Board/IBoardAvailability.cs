@@ -4,7 +4,10 @@ using QuateDex.Base.Peripheral;
 
 namespace QuateDex.Carrier.Board
 {
-    interface IBoardAvailability
+    /// <summary>
+    /// Firmware gate checked before every register access.
+    /// </summary>
+    internal interface IBoardAvailability
     {
         bool IsAvailable { get; }
     }

@@ -9,7 +9,10 @@ using QuateDex.Base.Peripheral;
 
 namespace QuateDex.Carrier.Board
 {
-    interface IBoardCoder<T>
+    /// <summary>
+    /// Converts a register value to and from its wire bytes, without the register name prefix.
+    /// </summary>
+    internal interface IBoardCoder<T>
     {
         T Decode(byte[] bytes);
 
