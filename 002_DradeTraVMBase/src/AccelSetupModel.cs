@@ -10,6 +10,7 @@ using DradeTra.Model.SensorDetectors;
 using QuateDex.Base;
 using QuateDex.Base.BoardSetup;
 using QuateDex.Base.Core;
+using Board = QuateDex.Base.Board;
 
 namespace DradeTra.VM.Base
 {
@@ -102,7 +103,7 @@ namespace DradeTra.VM.Base
 
         private void Board_Stream(object sender, Board.BoardStreamEventArgs e)
         {
-            if (e.StreamType != Board.BoardStreamType.Accelerometer)
+            if (e.StreamType != Board.BoardStreamType.LinearAcceleration)
                 return;
 
             // The handler is posted, so the reading is applied later on the captured context and

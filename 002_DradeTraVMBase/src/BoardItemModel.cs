@@ -373,22 +373,22 @@ namespace DradeTra.VM.Base
             // Positions without a dedicated glove icon fall back to the generic sensor icon.
             switch (Board.Position)
             {
-                case BoardBodyPosition.Unknow:
+                case BoardBodyPosition.LeftSensor:
                     {
                         iconName = ImageName.IconSensor;
                         break;
                     }
-                case BoardBodyPosition.LeftHand:
+                case BoardBodyPosition.LeftGlove:
                     {
                         iconName = ImageName.IconLeftGlove;
                         break;
                     }
-                case BoardBodyPosition.BackOfTheHips:
+                case BoardBodyPosition.RightSensor:
                     {
                         iconName = ImageName.IconSensor;
                         break;
                     }
-                case BoardBodyPosition.RightHand:
+                case BoardBodyPosition.RightGlove:
                     {
                         iconName = ImageName.IconRightGlove;
                         break;
@@ -429,7 +429,7 @@ namespace DradeTra.VM.Base
         void Board_Stream(object sender, BoardStreamEventArgs e)
         {
             // Only magnetism samples feed the heading; other stream types are ignored.
-            if (e.StreamType != BoardStreamType.Magnetism)
+            if (e.StreamType != BoardStreamType.CalibratedMagnetism)
             {
                 return;
             }
@@ -600,12 +600,12 @@ namespace DradeTra.VM.Base
 
             switch (Board.UserInfo.Orientation)
             {
-                case PlateOrientation.Horizontal:
+                case PlateOrientation.RalbeRelCeil:
                     {
                         value = "Horizontal";
                         break;
                     }
-                case PlateOrientation.Vertical:
+                case PlateOrientation.RalbeRelWall:
                     {
                         value = "Vertical";
                         break;

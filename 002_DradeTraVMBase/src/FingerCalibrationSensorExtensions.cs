@@ -10,8 +10,7 @@ namespace DradeTra.VM.Base
         {
             switch (sensor.Type)
             {
-                // A thermistor sensor is calibrated through the pressure stages.
-                case ExternalSensorType.Thermistor: return FingerCalibrationSensor.Pressure;
+                case ExternalSensorType.Pressure: return FingerCalibrationSensor.Pressure;
                 case ExternalSensorType.Bending: return FingerCalibrationSensor.Bending;
             }
 

@@ -31,7 +31,7 @@ namespace DradeTra.VM.Base
                 case FingerPlace.Index: return FingerCalibrationType.Index;
                 case FingerPlace.Middle: return FingerCalibrationType.Middle;
                 case FingerPlace.Pinky: return FingerCalibrationType.Pinky;
-                case FingerPlace.Ringer: return FingerCalibrationType.Ringer;
+                case FingerPlace.Ring: return FingerCalibrationType.Ringer;
                 case FingerPlace.Thumb: return FingerCalibrationType.Thumb;
             }
 

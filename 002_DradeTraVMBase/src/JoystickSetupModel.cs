@@ -3,7 +3,6 @@ namespace DradeTra.VM.Base
     using DradeTra.Model.Entities;
     using QuateDex.Base.BoardSetup;
     using QuateDex.Base.Tools;
-    using static Model.Core.LambdaConverter;
     using static Model.SensorAxes.JoystickMotionAxisExtensions;
 
     /// <summary>

@@ -8,7 +8,6 @@ namespace DradeTra.VM.Base
     using DradeTra.Model.Core;
     using QuateDex.Base.Board;
     using QuateDex.Base.Core;
-    using QuateDex.Base.Profiles;
     using QuateDex.Base.Tools;
 
     public class KeyTriggerModel<ImageSourceType> : INotifyPropertyChanged
@@ -91,10 +90,10 @@ namespace DradeTra.VM.Base
                     case KeyTarget.Keyboard:
                         return new[] { EnclosureFactory.KeyboardButtons };
 
-                    case KeyTarget.GamepadEmulator:
+                    case KeyTarget.Joystick:
                         return new[] { EnclosureFactory.GamepadButtons, EnclosureFactory.JoystickButtons };
 
-                    case KeyTarget.DradeTra:
+                    case KeyTarget.Control:
                         return new[] { EnclosureFactory.BoardFunctions };
 
                     default:
@@ -260,7 +259,7 @@ namespace DradeTra.VM.Base
             {
                 new ButtonModel(imageFetcher)
                 {
-                    IconName = GetIconName(KeyTarget.GamepadEmulator),
+                    IconName = GetIconName(KeyTarget.Joystick),
                     IsSelected = true,
                     Action = OnButtonClick,
                 },
@@ -276,7 +275,7 @@ namespace DradeTra.VM.Base
                 },
                 new ButtonModel(imageFetcher)
                 {
-                    IconName = GetIconName(KeyTarget.DradeTra),
+                    IconName = GetIconName(KeyTarget.Control),
                     Action = OnButtonClick,
                 },
                 new ButtonModel(imageFetcher)
@@ -299,7 +298,7 @@ namespace DradeTra.VM.Base
             switch (TargetsButtons.IndexOf(button))
             {
                 case JoystickIndex:
-                    trigger.Target = KeyTarget.GamepadEmulator;
+                    trigger.Target = KeyTarget.Joystick;
                     break;
                 case MouseIndex:
                     trigger.Target = KeyTarget.Mouse;
@@ -308,7 +307,7 @@ namespace DradeTra.VM.Base
                     trigger.Target = KeyTarget.Keyboard;
                     break;
                 case ControlIndex:
-                    trigger.Target = KeyTarget.DradeTra;
+                    trigger.Target = KeyTarget.Control;
                     break;
             }
 
@@ -337,7 +336,7 @@ namespace DradeTra.VM.Base
             // A target with no matching button leaves button null, so every button is deselected.
             switch (trigger.Target)
             {
-                case KeyTarget.GamepadEmulator:
+                case KeyTarget.Joystick:
                     button = TargetsButtons[JoystickIndex];
                     break;
 
@@ -349,7 +348,7 @@ namespace DradeTra.VM.Base
                     button = TargetsButtons[KeyboardIndex];
                     break;
 
-                case KeyTarget.DradeTra:
+                case KeyTarget.Control:
                     button = TargetsButtons[ControlIndex];
                     break;
             }
@@ -382,10 +381,10 @@ namespace DradeTra.VM.Base
                 case KeyTarget.Keyboard:
                     return ImageName.IconKeyboard;
 
-                case KeyTarget.GamepadEmulator:
+                case KeyTarget.Joystick:
                     return ImageName.IconJoystick;
 
-                case KeyTarget.DradeTra:
+                case KeyTarget.Control:
                     return ImageName.IconGlove;
 
                 default:

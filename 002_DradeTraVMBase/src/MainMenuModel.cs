@@ -6,7 +6,6 @@ namespace DradeTra.VM.Base
     using DradeTra.Model.Entities;
     using DradeTra.Model.Utils;
     using Model.Core;
-    using static Model.Core.LambdaConverter;
 
     /// <summary>
     /// Main menu view model: one item per board in the suite, plus product details read from the

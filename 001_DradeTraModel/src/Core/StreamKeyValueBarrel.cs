@@ -31,6 +31,7 @@ namespace DradeTra.Model.Core
                     catch (Exception e)
                     {
                         logger.Error($"Lost of user data because of {e.Message}");
+                        pairs.Clear();
                     }
                 }
             }

@@ -246,15 +246,15 @@ namespace DradeTra.Model.Entities
                 {
                     switch (args.PropertyName)
                     {
-                        case nameof(BoardPeripheral.EmulationState):
+                        case BoardProperty.EmulationState:
                             await boardPeripheral.EmulationState.ReadAsync();
                             break;
 
-                        case nameof(BoardPeripheral.BatteryLevel):
+                        case BoardProperty.BatteryLevel:
                             await boardPeripheral.BatteryLevel.ReadAsync();
                             break;
 
-                        case nameof(BoardPeripheral.Temperature):
+                        case BoardProperty.Temperature:
                             await boardPeripheral.Temperature.ReadAsync();
                             break;
                     }
@@ -264,54 +264,54 @@ namespace DradeTra.Model.Entities
             {
                 switch (args.PropertyName)
                 {
-                    case nameof(BoardPeripheral.EmulationState):
+                    case BoardProperty.EmulationState:
                         // EmulationState is not stored locally and takes no part in change
                         // detection, so it is only forwarded.
-                        NotifyPropertyChanged(nameof(BoardPeripheral.EmulationState)); // don't save to peripheral
+                        NotifyPropertyChanged(BoardProperty.EmulationState); // don't save to peripheral
                         break;
 
-                    case nameof(BoardPeripheral.EmulationModes):
+                    case BoardProperty.EmulationModes:
                         EmulationModes = peripheral.EmulationModes.Value;
                         break;
 
-                    case nameof(BoardPeripheral.UserInfo):
+                    case BoardProperty.UserInfo:
                         {
                             // The device bytes are decoded using this item's Position, and the out
                             // value is discarded.
                             UserInfo = userInfoCoder.DecodeOrDefault(peripheral.UserInfo.Value, Position, out var _);
-                            NotifyPropertyChanged(nameof(BoardPeripheral.UserInfo));
+                            NotifyPropertyChanged(BoardProperty.UserInfo);
                             break;
                         }
 
-                    case nameof(BoardPeripheral.MouseMotionLink):
+                    case BoardProperty.MouseMotionLink:
                         MouseSetup = peripheral.GetMouseSetup();
                         NotifyPropertyChanged(nameof(MouseSetup));
                         break;
 
-                    case nameof(BoardPeripheral.JoystickMotionLink):
+                    case BoardProperty.JoystickMotionLink:
                         JoystickSetup = peripheral.GetJoystickSetup();
                         NotifyPropertyChanged(nameof(JoystickSetup));
                         break;
 
-                    case nameof(BoardPeripheral.SensorDescriptor):
-                    case nameof(BoardPeripheral.SensorTrigger):
+                    case BoardProperty.SensorDescriptor:
+                    case BoardProperty.SensorTrigger:
                         FingerSetup = peripheral.GetFingerSetup();
                         NotifyPropertyChanged(nameof(FingerSetup));
                         break;
 
-                    case nameof(BoardPeripheral.InputAxisInfo):
-                    case nameof(BoardPeripheral.TurnTrigger):
+                    case BoardProperty.InputAxisInfo:
+                    case BoardProperty.TurnTrigger:
                         InputAxisSetup = peripheral.GetInputAxisSetup();
                         NotifyPropertyChanged(nameof(InputAxisSetup));
                         break;
 
-                    case nameof(BoardPeripheral.AccelAxisInfo):
-                    case nameof(BoardPeripheral.AccelTrigger):
+                    case BoardProperty.AccelAxisInfo:
+                    case BoardProperty.AccelTrigger:
                         AccelSetup = peripheral.GetAccelSetup();
                         NotifyPropertyChanged(nameof(AccelSetup));
                         break;
 
-                    case nameof(BoardPeripheral.BarometerTrigger):
+                    case BoardProperty.BarometerTrigger:
                         BarometerSetup = peripheral.GetBarometerSetup();
                         NotifyPropertyChanged(nameof(BarometerSetup));
                         break;
@@ -327,11 +327,11 @@ namespace DradeTra.Model.Entities
 
                     // After the peripheral reports started, a status change notification is what
                     // starts the full read sequence.
-                    case nameof(BoardPeripheral.Status):
+                    case PeripheralProperty.Status:
                         await HandlePeripheralConnectionAsync();
                         break;
 
-                    case nameof(BoardPeripheral.BatteryLevel):
+                    case BoardProperty.BatteryLevel:
                         NotifyPropertyChanged(nameof(DradeTra.Model.Entities.BoardItem.BatteryLevel));
                         break;
 
@@ -390,7 +390,7 @@ namespace DradeTra.Model.Entities
             // of the connection read sequence.
             var timeslots = streamTimeslots.Get(streamType);
             streamTimeslots.Set(timeslots + 1, streamType);
-            if (peripheral != null && peripheral.Status == PeripheralStatus.Started)
+            if (peripheral != null && peripheral.Status == PeripheralStatus.Connected)
             {
                 await UpdateStreamTimeslotsAsync(peripheral);
             }
@@ -400,7 +400,7 @@ namespace DradeTra.Model.Entities
         {
             var timeslots = streamTimeslots.Get(streamType);
             streamTimeslots.Set(timeslots - 1, streamType);
-            if (peripheral != null && peripheral.Status == PeripheralStatus.Started)
+            if (peripheral != null && peripheral.Status == PeripheralStatus.Connected)
             {
                 await UpdateStreamTimeslotsAsync(peripheral);
             }
@@ -523,7 +523,7 @@ namespace DradeTra.Model.Entities
         /// </summary>
         private async Task HandlePeripheralConnectionAsync()
         {
-            if (peripheral.Status == PeripheralStatus.Started)
+            if (peripheral.Status == PeripheralStatus.Connected)
             {
                 var cancelationToken = cancelationTokenSource.Token;
                 double progress = 0;
@@ -656,7 +656,7 @@ namespace DradeTra.Model.Entities
                 peripheral.PropertyChanged -= BoardPeripheralPropertyChanged;
                 peripheral.StreamReceived -= Peripheral_BoardStream;
 
-                if (needStop && (peripheral.Status != PeripheralStatus.Stopped))
+                if (needStop && (peripheral.Status != PeripheralStatus.Disconnected))
                 {
                     try
                     {
@@ -685,7 +685,7 @@ namespace DradeTra.Model.Entities
                 cancelationTokenSource = new CancellationTokenSource();
                 peripheral.PropertyChanged += BoardPeripheralPropertyChanged;
                 peripheral.StreamReceived += Peripheral_BoardStream;
-                if (peripheral.Status == PeripheralStatus.Stopped)
+                if (peripheral.Status == PeripheralStatus.Disconnected)
                 {
                     PairedPeripheralStatus = BoardItemStatus.Disconnected.Default;
                     try
@@ -699,7 +699,7 @@ namespace DradeTra.Model.Entities
                     }
 
                 }
-                else if (peripheral.Status == PeripheralStatus.Working)
+                else if (peripheral.Status == PeripheralStatus.Connecting)
                 {
                     PairedPeripheralStatus = BoardItemStatus.Disconnected.Default;
                 }
@@ -760,7 +760,11 @@ namespace DradeTra.Model.Entities
                 await peripheral.ResetImuFilterAsync();
             }
 
-            await peripheral.UserInfo.WriteIfChangedAsync(userInfoCoder.Encode(userInfo));
+            // Compared by content: WriteIfChangedAsync compares arrays by reference and would
+            // always write.
+            var encodedUserInfo = userInfoCoder.Encode(userInfo);
+            if (!encodedUserInfo.SequenceEqual(peripheral.UserInfo.Value))
+                await peripheral.UserInfo.WriteAsync(encodedUserInfo);
 
             await peripheral.AutoSleepDisabled.WriteIfChangedAsync(autoSleepDisabled);
 

@@ -224,10 +224,10 @@ namespace DradeTra.Model.Entities
             // make boards
             boards = new BoardItem[]
                     {
-                        new BoardItem(BoardBodyPosition.Left),
-                        new BoardItem(BoardBodyPosition.Right),
-                        new BoardItem(BoardBodyPosition.Front),
-                        new BoardItem(BoardBodyPosition.Back)
+                        new BoardItem(BoardBodyPosition.LeftGlove),
+                        new BoardItem(BoardBodyPosition.RightGlove),
+                        new BoardItem(BoardBodyPosition.LeftSensor),
+                        new BoardItem(BoardBodyPosition.RightSensor)
                     };
             foreach (var item in boards)
             {
@@ -277,7 +277,7 @@ namespace DradeTra.Model.Entities
                     NotifyPropertyChanged(nameof(BoardPeripherals));
                     break;
 
-                case nameof(BoardItem.EmulationState):
+                case BoardItemProperty.EmulationState:
                     NotifyPropertyChanged(nameof(EmulationState));
                     break;
             }

@@ -54,13 +54,13 @@ namespace DradeTra.Model.SensorAxes
         }
 
         /// <summary>
-        /// Only Horizontal and LongVertical are handled; any other orientation throws.
+        /// Only RalbeRelCeil and RalbeRelWall are handled; any other orientation throws.
         /// </summary>
         private static Vector3f RealAxis(int axisIndex, BoardItem board)
         {
             switch(board.UserInfo.Orientation)
             {
-                case PlateOrientation.Horizontal:
+                case PlateOrientation.RalbeRelCeil:
                 {
                     switch(axisIndex)
                     {
@@ -71,7 +71,7 @@ namespace DradeTra.Model.SensorAxes
                             throw new ArgumentOutOfRangeException();
                     }
                 }
-                case PlateOrientation.LongVertical:
+                case PlateOrientation.RalbeRelWall:
                 {
                     switch(axisIndex)
                     {

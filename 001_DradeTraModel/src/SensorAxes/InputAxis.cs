@@ -170,7 +170,7 @@ namespace DradeTra.Model.SensorAxes
         {
             switch (board.UserInfo.Orientation)
             {
-                case PlateOrientation.Horizontal:
+                case PlateOrientation.RalbeRelCeil:
                 {
                     switch(axisIndex)
                     {
@@ -181,7 +181,7 @@ namespace DradeTra.Model.SensorAxes
                             throw new ArgumentOutOfRangeException();
                     }
                 }
-                case PlateOrientation.LongVertical:
+                case PlateOrientation.RalbeRelWall:
                 {
                     switch(axisIndex)
                     {
@@ -200,7 +200,7 @@ namespace DradeTra.Model.SensorAxes
         {
             switch(board.UserInfo.Orientation)
             {
-                case PlateOrientation.Horizontal:
+                case PlateOrientation.RalbeRelCeil:
                 {
                     switch(axisIndex)
                     {
@@ -211,7 +211,7 @@ namespace DradeTra.Model.SensorAxes
                             throw new ArgumentOutOfRangeException();
                     }
                 }
-                case PlateOrientation.LongVertical:
+                case PlateOrientation.RalbeRelWall:
                 {
                     switch(axisIndex)
                     {
@@ -227,18 +227,18 @@ namespace DradeTra.Model.SensorAxes
         }
 
         /// <summary>
-        /// Only Roll in LongVertical gets -π/2, which is -90 once converted by ProjectTrigger; any
+        /// Only Roll in RalbeRelWall gets -π/2, which is -90 once converted by ProjectTrigger; any
         /// other position throws there.
         /// </summary>
         private static float Offset(int axisIndex, BoardItem board)
         {
             switch(board.UserInfo.Orientation)
             {
-                case PlateOrientation.Horizontal:
+                case PlateOrientation.RalbeRelCeil:
                 {
                     return 0.0f;
                 }
-                case PlateOrientation.LongVertical:
+                case PlateOrientation.RalbeRelWall:
                 {
                     switch (axisIndex)
                     {
@@ -248,11 +248,11 @@ namespace DradeTra.Model.SensorAxes
                         {
                             switch(board.UserInfo.Position)
                             {
-                                case BoardBodyPosition.Wrist:
-                                case BoardBodyPosition.OpenPalm:
+                                case BoardBodyPosition.LeftGlove:
+                                case BoardBodyPosition.RightGlove:
                                     return -(float)Math.PI / 2.0f;
-                                case BoardBodyPosition.MiddleBack:
-                                case BoardBodyPosition.SacroAndChest:
+                                case BoardBodyPosition.LeftSensor:
+                                case BoardBodyPosition.RightSensor:
                                     return -(float)Math.PI / 2.0f;
                                 default:
                                         throw new ArgumentOutOfRangeException();

@@ -24,7 +24,7 @@ namespace DradeTra.Model.SensorAxes
             return new MotionAxis
             {
                 Title = AxisTitle(axisIndex),
-                Mode = AxisMode.EulerMode,
+                Mode = AxisMode.Euler,
                 RealAxis = RealAxis(axisIndex, board),
                 MediaUri = MediaUri(axisIndex, board)
             };
@@ -41,24 +41,24 @@ namespace DradeTra.Model.SensorAxes
         }
         /// <summary>
         /// Each axis is a unit vector along one coordinate, so the Euler projection can pick the
-        /// matching angle and its sign; an orientation other than Horizontal or Vertical throws.
+        /// matching angle and its sign; an orientation other than RalbeRelCeil or RalbeRelWall throws.
         /// </summary>
         private static Vector3f RealAxis(int axisIndex, BoardItem board)
         {
             return board.UserInfo.Orientation switch
             {
-                PlateOrientation.Horizontal => axisIndex switch
+                PlateOrientation.RalbeRelCeil => axisIndex switch
                 {
                     0 => new Vector3f(1, 0, 0),
                     1 => new Vector3f(0, -1, 0),
                     2 => new Vector3f(0, 0, -1),
                     _ => throw new ArgumentOutOfRangeException()
                 },
-                PlateOrientation.Vertical => axisIndex switch
+                PlateOrientation.RalbeRelWall => axisIndex switch
                 {
                     0 => new Vector3f(1, 0, 0),
-                    1 => new Vector3f(0, board.Position == BoardBodyPosition.Left ? -1 : -1, 0),
-                    2 => new Vector3f(0, 0, board.Position == BoardBodyPosition.Down ? -1 : -1),
+                    1 => new Vector3f(0, board.Position == BoardBodyPosition.LeftGlove ? -1 : -1, 0),
+                    2 => new Vector3f(0, 0, board.Position == BoardBodyPosition.LeftSensor ? -1 : -1),
                     _ => throw new ArgumentOutOfRangeException()
                 },
                 _ => throw new ArgumentOutOfRangeException()
@@ -72,14 +72,14 @@ namespace DradeTra.Model.SensorAxes
         {
             return board.UserInfo.Orientation switch
             {
-                PlateOrientation.Horizontal => axisIndex switch
+                PlateOrientation.RalbeRelCeil => axisIndex switch
                 {
                     0 => UrlManager.GetVideoUri("horizontalPitch.mp4"),
                     1 => UrlManager.GetVideoUri("horizontalYaw.mp4"),
                     2 => UrlManager.GetVideoUri("Roll.mp4"),
                     _ => throw new ArgumentOutOfRangeException()
                 },
-                PlateOrientation.Vertical => axisIndex switch
+                PlateOrientation.RalbeRelWall => axisIndex switch
                 {
                     0 => UrlManager.GetVideoUri("verticalPitch.mp4"),
                     1 => UrlManager.GetVideoUri("verticalYaw.mp4"),

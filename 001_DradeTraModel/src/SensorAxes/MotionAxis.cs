@@ -23,9 +23,9 @@ namespace DradeTra.Model.SensorAxes
         {
             return Mode switch
             {
-                AxisMode.PlanarMode => FindProjectedValue(quaternion),
-                AxisMode.CircularMode => FindCircularValue(quaternion),
-                AxisMode.EulerMode => FindEulerValue(quaternion),
+                AxisMode.Projection => FindProjectedValue(quaternion),
+                AxisMode.Circular => FindCircularValue(quaternion),
+                AxisMode.Euler => FindEulerValue(quaternion),
                 _ => throw new ArgumentOutOfRangeException()
             };
         }

@@ -64,9 +64,9 @@ namespace DradeTra.Model.SensorAxes
         {
             return axisIndex switch
             {
-                0 => AxisMode.PlanarMode,
-                1 => AxisMode.CircularMode,
-                2 => AxisMode.EulerMode,
+                0 => AxisMode.Projection,
+                1 => AxisMode.Circular,
+                2 => AxisMode.Euler,
                 _ => throw new ArgumentOutOfRangeException()
             };
         }
@@ -78,14 +78,14 @@ namespace DradeTra.Model.SensorAxes
         {
             return board.UserInfo.Orientation switch
             {
-                PlateOrientation.Horizontal=> axisIndex switch
+                PlateOrientation.RalbeRelCeil=> axisIndex switch
                 {
                     0 => UrlManager.GetVideoUri("horizontalPitch.mp4"),
                     1 => UrlManager.GetVideoUri("horizontalYaw.mp4"),
                     2 => UrlManager.GetVideoUri("Roll.mp4"),
                     _ => throw new ArgumentOutOfRangeException()
                 },
-                PlateOrientation.Vertical=> axisIndex switch
+                PlateOrientation.RalbeRelWall=> axisIndex switch
                 {
                     0 => UrlManager.GetVideoUri("verticalPitch.mp4"),
                     1 => UrlManager.GetVideoUri("verticalYaw.mp4"),

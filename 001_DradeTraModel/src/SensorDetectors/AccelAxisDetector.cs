@@ -77,7 +77,7 @@ namespace DradeTra.Model.SensorDetectors
                 Status = SensorDetectorStatus.Progress;
                 Progress = 0;
 
-                await Board.RequestStreamAsync(BoardStreamType.BOARD_STREAM_TYPE_ACCELERATION);
+                await Board.RequestStreamAsync(BoardStreamType.LinearAcceleration);
                 Board.Peripheral.StreamReceived += OnBoardStream;
 
                 await Task.Run(() =>
@@ -121,7 +121,7 @@ namespace DradeTra.Model.SensorDetectors
                 // measuring window.
                 Board.Peripheral.StreamReceived -= OnBoardStream;
 
-                await Board.ReleaseStreamAsync(BoardStreamType.BOARD_STREAM_TYPE_ACCELERATION);
+                await Board.ReleaseStreamAsync(BoardStreamType.LinearAcceleration);
             }
             catch (Exception e)
             {
@@ -155,7 +155,7 @@ namespace DradeTra.Model.SensorDetectors
 
         private void OnBoardStream(object sender, BoardStreamEventArgs e)
         {
-            if (e.StreamType == BoardStreamType.BOARD_STREAM_TYPE_ACCELERATION)
+            if (e.StreamType == BoardStreamType.LinearAcceleration)
             {
                 var data = e as BoardFloatVectorEventArgs;
                 Track(data.Value);

@@ -104,7 +104,7 @@ namespace DradeTra.Model.SensorDetectors
                 NotifyPropertyChanged("Status");
                 NotifyPropertyChanged("Progress");
 
-                await Board.RequestStreamAsync(BoardStreamType.BOARD_STREAM_TYPE_ORIENTATION_QUATERNION);
+                await Board.RequestStreamAsync(BoardStreamType.TaredQuaternion);
                 Board.Peripheral.StreamReceived += OnBoardStream;
 
                 // Copied so the loop keeps this run's start even if StartTime is set again.
@@ -149,7 +149,7 @@ namespace DradeTra.Model.SensorDetectors
 
                 Board.Peripheral.StreamReceived -= OnBoardStream;
 
-                await Board.ReleaseStreamAsync(BoardStreamType.BOARD_STREAM_TYPE_ORIENTATION_QUATERNION);
+                await Board.ReleaseStreamAsync(BoardStreamType.TaredQuaternion);
             }
             catch (Exception e)
             {
@@ -186,7 +186,7 @@ namespace DradeTra.Model.SensorDetectors
 
         private void OnBoardStream(object sender, BoardStreamEventArgs e)
         {
-            if (e.StreamType == BoardStreamType.BOARD_STREAM_TYPE_ORIENTATION_QUATERNION)
+            if (e.StreamType == BoardStreamType.TaredQuaternion)
             {
                 var data = e as BoardQuaternionEventArgs;
                 Track(data.Value);

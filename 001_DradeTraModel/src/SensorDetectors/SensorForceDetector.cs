@@ -93,7 +93,7 @@ namespace DradeTra.Model.SensorDetectors
                 Progress = 0d;
                 NotifyPropertyChanged("Progress");
 
-                await Board.RequestStreamAsync(BoardStreamType.BOARD_STREAM_TYPE_ACTIONS);
+                await Board.RequestStreamAsync(BoardStreamType.SensorsState);
                 Board.Peripheral.StreamReceived += OnBoardStream;
 
                 await Task.Run(() =>
@@ -135,7 +135,7 @@ namespace DradeTra.Model.SensorDetectors
 
                 Board.Peripheral.StreamReceived -= OnBoardStream;
 
-                await Board.ReleaseStreamAsync(BoardStreamType.BOARD_STREAM_TYPE_ACTIONS);
+                await Board.ReleaseStreamAsync(BoardStreamType.SensorsState);
             }
             catch (Exception e)
             {
@@ -163,7 +163,7 @@ namespace DradeTra.Model.SensorDetectors
 
         private void OnBoardStream(object sender, BoardStreamEventArgs e)
         {
-            if (e.StreamType == BoardStreamType.BOARD_STREAM_TYPE_ACTIONS)
+            if (e.StreamType == BoardStreamType.SensorsState)
             {
                 var data = e as BoardFloatSequenceEventArgs;
                 Track(data.Value);

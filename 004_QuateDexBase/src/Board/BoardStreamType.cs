@@ -15,5 +15,8 @@ namespace QuateDex.Base.Board
         TaredAltitude = 10,
         Pressure = 11,
         RawMagnetism = 12,
+        ScrollSpeed = 13,
+        Velocity = 14,
+        AccelerationSums = 15,
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using QuateDex.Base.Board;
 
 namespace QuateDex.Base.Tools
@@ -39,7 +40,7 @@ namespace QuateDex.Base.Tools
             if (other == null) return false; 
             return this.Orientation == other.Orientation &&
                     this.Position == other.Position &&
-                    this.SensorAssembly == other.SensorAssembly;
+                    EqualityComparer<ExternalSensorAssembly>.Default.Equals(this.SensorAssembly, other.SensorAssembly);
         }
     }
 }

@@ -105,8 +105,9 @@ namespace QuateDex.Base.Tools
 
         public bool Equals(ExternalSensorAssembly other)
         {
-            // Compares pairs in the enumeration order of each dictionary.
-            return tagsToIndexes.SequenceEqual(other?.tagsToIndexes) && indexesToTags.SequenceEqual(other?.indexesToTags);
+            // Compares the pairs whatever order the dictionaries enumerate them in; the tag map
+            // mirrors the index map, so comparing the index maps is enough.
+            return other != null && indexesToTags.Count == other.indexesToTags.Count && !indexesToTags.Except(other.indexesToTags).Any();
         }
     }
 }

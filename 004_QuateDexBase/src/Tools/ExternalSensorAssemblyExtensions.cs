@@ -6,8 +6,8 @@ namespace QuateDex.Base.Tools
     public static class ExternalSensorAssemblyExtensions
     {
         /// <summary>
-        /// Default slot wiring per hand. Left and Undefined run pinky to thumb with pressure before
-        /// bending; Right and Generic run thumb to pinky with bending before pressure. For example,
+        /// Default slot wiring per hand. Left positions run pinky to thumb with pressure before
+        /// bending; right positions run thumb to pinky with bending before pressure. For example,
         /// slot 0 is tag 8 on the left and tag 1 on the right.
         /// </summary>
         public static ExternalSensorAssembly PreferredSensorAssembly(this BoardBodyPosition position)
@@ -18,8 +18,8 @@ namespace QuateDex.Base.Tools
             // then throws ArgumentNullException.
             switch (position)
             {
-                case BoardBodyPosition.Undefined:
-                case BoardBodyPosition.Left:
+                case BoardBodyPosition.LeftSensor:
+                case BoardBodyPosition.LeftGlove:
                     {
                         indexToTagDict = new Dictionary<int, int>
                         {
@@ -41,8 +41,8 @@ namespace QuateDex.Base.Tools
 
                         break;
                     }
-                case BoardBodyPosition.Right:
-                case BoardBodyPosition.Generic:
+                case BoardBodyPosition.RightSensor:
+                case BoardBodyPosition.RightGlove:
                 {
                         indexToTagDict = new Dictionary<int, int>
                         {

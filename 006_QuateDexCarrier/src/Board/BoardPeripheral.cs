@@ -594,25 +594,25 @@ namespace QuateDex.Carrier.Board
             // Stream types without a case raise no event.
             switch (streamType)
             {
-                case BoardStreamType.OrientationTared:
+                case BoardStreamType.TaredQuaternion:
                     DecodeQuaternion(streamType, dataSize, streamData);
                     break;
 
                 case BoardStreamType.ScrollSpeed:
-                case BoardStreamType.AbsolutePressure:
-                case BoardStreamType.RelativeAltitude:
+                case BoardStreamType.Pressure:
+                case BoardStreamType.TaredAltitude:
                     DecodeFloat(streamType, dataSize, streamData);
                     break;
 
                 case BoardStreamType.Velocity:
-                case BoardStreamType.MagneticField:
-                case BoardStreamType.Acceleration:
-                case BoardStreamType.AngularVelocity:
+                case BoardStreamType.CalibratedMagnetism:
+                case BoardStreamType.LinearAcceleration:
+                case BoardStreamType.GyroRate:
                 case BoardStreamType.AccelerationSums:
                     DecodeVector(streamType, dataSize, streamData);
                     break;
 
-                case BoardStreamType.Sensors:
+                case BoardStreamType.SensorsState:
                     // The Sensors payload must declare at least SensorsCount bytes.
                     if (dataSize >= BoardDescriptor.SensorsCount)
                     {

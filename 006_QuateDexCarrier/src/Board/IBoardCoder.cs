@@ -123,9 +123,8 @@ namespace QuateDex.Carrier.Board
             values[0] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 0, SensorBits));
             values[1] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 12, SensorBits));
             values[2] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 24, SensorBits));
-            // These offsets are not evenly spaced by 12, so each sensor's start bit follows the
-            // board's layout rather than a formula.
-            values[3] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 32, SensorBits));
+            // Each 64-bit half holds five 12-bit sensors, so the second half starts at bit 64.
+            values[3] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 36, SensorBits));
             values[4] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 48, SensorBits));
             values[5] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 64, SensorBits));
             values[6] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 76, SensorBits));

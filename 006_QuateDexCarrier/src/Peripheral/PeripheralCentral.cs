@@ -57,6 +57,21 @@ namespace QuateDex.Carrier.Peripheral
         }
 
         /// <summary>
+        /// Drops the peripherals of devices the adapter no longer sees.
+        /// </summary>
+        void Central_DevicesDisappeared(IAdapter sender, DevicesEventArgs e)
+        {
+            var removed = peripherals.OfType<IPeripheralDevice>().Where(x => e.Devices.Contains(x.Device)).ToArray();
+            foreach (var peripheral in removed)
+            {
+                peripherals.Remove(peripheral);
+            }
+
+            if (removed.Length != 0)
+                PeripheralsChanged?.Invoke(this, new PeripheralsEventArgs(new IPeripheralBase[0], removed));
+        }
+
+        /// <summary>
         /// Runs either at discovery or after a connection change; async void means exceptions
         /// outside the try block are not observed by any caller.
         /// </summary>

@@ -51,7 +51,7 @@ namespace QuateDex.Base.Board.Mock
 
         public void StartScan(ScanOptions options)
         {
-            var e = new ScanEventArgs(scanning: true, resumed: true, "");
+            var e = new ScanEventArgs(isScan: true, status: true, "");
             ScanChanged?.Invoke(this, e);
 
             // Every StartScan appends four more devices to Peripherals; none are ever removed.
@@ -60,7 +60,7 @@ namespace QuateDex.Base.Board.Mock
 
         public void StopScan()
         {
-            var e = new ScanEventArgs(scanning: false, resumed: true, "");
+            var e = new ScanEventArgs(isScan: false, status: true, "");
             ScanChanged?.Invoke(this, e);
         }
 

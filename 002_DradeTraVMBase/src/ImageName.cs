@@ -1,0 +1,52 @@
+namespace DradeTra.VM.Base
+{
+    /// <summary>
+    /// Names of the images a host supplies through IImageFetcher.
+    /// </summary>
+    public enum ImageName
+    {
+        PalmIdleFingerCalibration,
+        ThumbBendingFingerCalibration,
+        IndexBendingFingerCalibration,
+        MiddleBendingFingerCalibration,
+        RingerBendingFingerCalibration,
+        PinkyBendingFingerCalibration,
+        PalmBendingFingerCalibration,
+        IconSerial,
+        IconFirmware,
+        IconTemperature,
+        IconOrientation,
+        IconCompass,
+        IconMouse,
+        IconKeyboard,
+        IconJoystick,
+        IconFinger,
+        IconInputAxis,
+        IconAcceleration,
+        IconBarometer,
+        IconFirmwareUpload,
+        IconSettings,
+        IconDistress,
+        IconBatteryEmpty,
+        IconBatteryLow,
+        IconBatteryHigh,
+        IconBatteryFull,
+        IconLink,
+        IconUnlink,
+        IconSensor,
+        IconGlove,
+        IconLeftGlove,
+        IconRightGlove,
+        IconCheckmark,
+        IconProgress,
+        IconAttention,
+        IconTare,
+        IconSave,
+        IconBluetooth,
+        AxisDetection,
+        IconCross,
+        IconKey,
+        IconPlus,
+        IconHeadset,
+    }
+}
