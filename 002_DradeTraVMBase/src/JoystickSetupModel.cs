@@ -26,7 +26,7 @@ namespace DradeTra.VM.Base
             : base(
                 board,
                 new JoystickSetup(board.JoystickSetup),
-                GetJoystickMotionLinkAxes(board),
+                board.GetJoystickMotionLinkAxes(),
                 new IEnclosureProvider[] { EnclosureFactory.JoystickAxes, EnclosureFactory.GamepadAxes },
                 imageFetcher)
         {

@@ -1,6 +1,7 @@
 // Stands in for the board hardware: a glove board reached over Bluetooth LE.
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using QuateDex.BLE;
@@ -23,7 +24,10 @@ namespace QuateDex.Stubs.BoardDevice
         private readonly CharacteristicStub propertyChangeCharacteristic;
         private byte propertyChanges;
 
-        public Guid Uuid { get; } = Guid.NewGuid();
+        /// <summary>
+        /// Made from the name, so the same board keeps its uuid from one run to the next, as a real one does.
+        /// </summary>
+        public Guid Uuid { get; }
 
         public string Name { get; }
 
@@ -58,6 +62,7 @@ namespace QuateDex.Stubs.BoardDevice
         public BoardDeviceStub(string name, string firmwareVersion, string serialNumber)
         {
             Name = name;
+            Uuid = new Guid(MD5.HashData(Encoding.UTF8.GetBytes(name)));
             firmware = new BoardFirmwareStub(CommandReceived);
             firmware.SetRegister(14, Encoding.ASCII.GetBytes(firmwareVersion));
             firmware.SetRegister(15, Encoding.ASCII.GetBytes(serialNumber));

@@ -1,6 +1,8 @@
 // Stands in for the board hardware: the board firmware that answers the request frames.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using QuateDex.Base.Board;
 using QuateDex.Base.Core;
 
 namespace QuateDex.Stubs.BoardDevice
@@ -34,6 +36,11 @@ namespace QuateDex.Stubs.BoardDevice
         /// </summary>
         private const int MaxSoleReplyData = 17;
         private const int ReplyPartLength = 15;
+
+        /// <summary>
+        /// A key trigger with its repeat delay, as firmware 181 and later lay it out.
+        /// </summary>
+        private const int KeyTriggerLength = 31;
 
         private static readonly HashSet<byte> Commands = new HashSet<byte> { 1, 2, 3, 4, 5, 8, 9, 11, 12, 16 };
         private static readonly HashSet<ushort> KnownRegisters = new HashSet<ushort> { 1, 2, 3, 12, 13, 14, 15, 17, 20, 256, 257, 336, 337, 338, 512, 513, 1024 };
@@ -168,10 +175,7 @@ namespace QuateDex.Stubs.BoardDevice
                 if (name == ReadRegister)
                 {
                     var reply = data.SubArray(0, 2);
-                    if (registers.TryGetValue(register, out var value))
-                    {
-                        ArrayExtensions.AppendArray(ref reply, value);
-                    }
+                    ArrayExtensions.AppendArray(ref reply, registers.TryGetValue(register, out var value) ? value : Blank(register));
                     return reply;
                 }
 
@@ -191,6 +195,30 @@ namespace QuateDex.Stubs.BoardDevice
             }
             commandReceived?.Invoke(name, data);
             return new byte[0];
+        }
+
+        /// <summary>
+        /// What a register never written holds: zero bytes of its size.
+        /// </summary>
+        private static byte[] Blank(ushort register)
+        {
+            switch (register)
+            {
+                case 2: return new byte[Unsafe.SizeOf<EmulationModes>()];
+                case 3: return new byte[Unsafe.SizeOf<StreamTimeslots>()];
+                case 12: case 17: return new byte[sizeof(float)];
+                case 13: return new byte[Unsafe.SizeOf<BoardColor>()];
+                case 20: return new byte[64];
+                case 336: case 337: case 338: return new byte[Unsafe.SizeOf<CalibrationConfig>()];
+                case 1024: return new byte[Unsafe.SizeOf<ImuConfig>()];
+            }
+            if (register < 4161)
+                return register < 4097 ? new byte[1] : new byte[Unsafe.SizeOf<MotionLink>()];
+            if (register >= 4865 || (register - 4161) % 16 != 0)
+                return new byte[KeyTriggerLength];
+            if (register < 4353)
+                return new byte[Unsafe.SizeOf<SensorDescriptor>()];
+            return register < 4609 ? new byte[Unsafe.SizeOf<InputAxisInfo>()] : new byte[Unsafe.SizeOf<AccelAxisInfo>()];
         }
 
         private byte[] ReplyPart(byte name, byte id, ushort index)

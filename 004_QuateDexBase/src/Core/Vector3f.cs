@@ -70,11 +70,6 @@ namespace QuateDex.Base.Core
             return new Vector3f(v.X * factor, v.Y * factor, v.Z * factor);
         }
 
-        public static Vector3f operator *(float factor, Vector3f v)
-        {
-            return v * factor;
-        }
-
         public static Vector3f operator +(Vector3f a, Vector3f b)
         {
             return new Vector3f(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

@@ -8,12 +8,12 @@ namespace QuateDex.Base.Tatto
         public const int Domain = 13;
 
         /// <summary>
-        /// Wraps the exception in a TattoException, kept as inner, when Code is 13; any other code
-        /// returns it unchanged.
+        /// Wraps the exception in a TattoException, kept as inner, when its Domain is 13; any other
+        /// domain returns it unchanged.
         /// </summary>
         public static Exception GetKnownException(this DomainException exception)
         {
-            switch (exception.Code)
+            switch (exception.Domain)
             {
                 case Domain:
                     return new TattoException(exception.Message, exception);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading;
 using System.Threading.Tasks;
 using DradeTra.Model;
 using DradeTra.Model.Entities;
@@ -45,6 +46,9 @@ namespace DradeTra.Tests.Model
             {
                 if (host != null)
                     return host;
+                // Every started mock board holds a pool thread for its stream loop.
+                ThreadPool.GetMinThreads(out var workers, out var ports);
+                ThreadPool.SetMinThreads(Math.Max(workers, 64), ports);
                 var folder = Path.Combine(Path.GetTempPath(), "DradeTraTests-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 host = new TestHost(folder);

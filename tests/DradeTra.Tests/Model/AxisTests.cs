@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using DradeTra.Model.Entities;
+using DradeTra.Model.SensorAxes;
+using QuateDex.Base.Board;
+using QuateDex.Base.Core;
+using QuateDex.Base.Tools;
+using Xunit;
+
+namespace DradeTra.Tests.Model
+{
+    [Collection("Suite")]
+    public class AxisTests
+    {
+        private static readonly float halfPi = (float)Math.PI / 2;
+
+        private static BoardItem Board(PlateOrientation orientation, BoardBodyPosition position = BoardBodyPosition.RightGlove)
+        {
+            var board = new BoardItem(position);
+            board.UserInfo = new BoardUserInfo(position, orientation, board.UserInfo.SensorAssembly);
+            return board;
+        }
+
+        private static Quaternionf Turn(Vector3f axis, float angle)
+        {
+            var s = (float)Math.Sin(angle / 2);
+            return new Quaternionf(axis.X * s, axis.Y * s, axis.Z * s, (float)Math.Cos(angle / 2));
+        }
+
+        public AxisTests(SuiteFixture fx)
+        {
+        }
+
+        [Fact]
+        public void Accel_axes_follow_the_plate_orientation()
+        {
+            var ceil = Board(PlateOrientation.RalbeRelCeil).GetAccelAxes();
+            var wall = Board(PlateOrientation.RalbeRelWall).GetAccelAxes();
+
+            Assert.Equal(new[] { "Up/Down", "Left/Right", "Forward/Backward" }, ceil.Select(a => a.Title));
+            Assert.Equal(new Vector3f(0, 1, 0), ceil[0].RealAxis);
+            Assert.Equal(new Vector3f(1, 1, 0), wall[0].RealAxis);
+            Assert.Equal(new Vector3f(0, 1, 0), wall[1].RealAxis);
+            Assert.Equal(0.70711f, ceil[0].ProjectValue(new Vector3f(1, -1, 0)), 4);
+            Assert.Equal(1f, wall[0].ProjectValue(new Vector3f(0, 3, 0)), 5);
+        }
+
+        [Fact]
+        public void Input_axes_twist_with_a_roll_offset_on_the_wall()
+        {
+            var ceil = Board(PlateOrientation.RalbeRelCeil).GetInputAxes();
+            var wall = Board(PlateOrientation.RalbeRelWall, BoardBodyPosition.LeftSensor).GetInputAxes();
+
+            Assert.Equal(new[] { "Pitch", "Yaw", "Roll" }, ceil.Select(a => a.Title));
+            Assert.All(ceil.Concat(wall), a => Assert.Equal(AxisMode.Twist, a.Mode));
+            Assert.Equal(new Vector3f(0, -1, 0), ceil[1].RealAxis);
+            Assert.All(ceil, a => Assert.Equal(0f, a.Offset));
+            Assert.Equal(-halfPi, wall[2].Offset, 5);
+            Assert.Equal(0f, wall[0].Offset);
+            Assert.EndsWith("horizontalPitch.mp4", ceil[0].MediaUri.AbsolutePath);
+            Assert.EndsWith("verticalYaw.mp4", wall[1].MediaUri.AbsolutePath);
+        }
+
+        [Fact]
+        public void Mouse_and_joystick_axes_per_orientation()
+        {
+            var mouse = Board(PlateOrientation.RalbeRelWall).GetMouseMotionLinkAxes();
+            Assert.Equal(new[] { AxisMode.Projection, AxisMode.Circular, AxisMode.Euler }, mouse.Select(a => a.Mode));
+            Assert.Equal(new[] { new Vector3f(0, 1, 0), new Vector3f(0, -1, 0), new Vector3f(0, 0, 1) }, mouse.Select(a => a.RealAxis));
+            Assert.EndsWith("verticalPitch.mp4", mouse[0].MediaUri.AbsolutePath);
+
+            var ceil = Board(PlateOrientation.RalbeRelCeil).GetJoystickMotionLinkAxes();
+            var wall = Board(PlateOrientation.RalbeRelWall, BoardBodyPosition.LeftGlove).GetJoystickMotionLinkAxes();
+            Assert.All(ceil.Concat(wall), a => Assert.Equal(AxisMode.Euler, a.Mode));
+            Assert.Equal(ceil.Select(a => a.RealAxis), wall.Select(a => a.RealAxis));
+            Assert.Equal(new[] { "Pitch", "Yaw", "Roll" }, wall.Select(a => a.Title));
+            Assert.EndsWith("horizontalYaw.mp4", ceil[1].MediaUri.AbsolutePath);
+            Assert.EndsWith("verticalYaw.mp4", wall[1].MediaUri.AbsolutePath);
+        }
+
+        [Fact]
+        public void Motion_axis_projects_in_each_mode()
+        {
+            var planar = new MotionAxis { Mode = AxisMode.Projection, RealAxis = new Vector3f(0, 1, 0) };
+            Assert.Equal(0f, planar.ProjectValue(Quaternionf.Identity), 5);
+            Assert.Equal(-1f, planar.ProjectValue(Turn(new Vector3f(1, 0, 0), halfPi)), 5);
+
+            var circular = new MotionAxis { Mode = AxisMode.Circular, RealAxis = new Vector3f(0, 1, 0) };
+            Assert.Equal(0f, circular.ProjectValue(Quaternionf.Identity), 5);
+            Assert.Equal(0.5f, circular.ProjectValue(Turn(new Vector3f(0, 1, 0), halfPi)), 5);
+
+            var euler = new MotionAxis { Mode = AxisMode.Euler, RealAxis = new Vector3f(-1, 0, 0) };
+            Assert.Equal(-0.25f, euler.ProjectValue(Turn(new Vector3f(1, 0, 0), halfPi / 2)), 5);
+            var loose = new MotionAxis { Mode = AxisMode.Euler, RealAxis = new Vector3f(0.7f, 0.7f, 0) };
+            Assert.Equal(0f, loose.ProjectValue(Turn(new Vector3f(1, 0, 0), halfPi)));
+
+            Assert.Throws<ArgumentOutOfRangeException>(() => new MotionAxis { Mode = AxisMode.Twist }.ProjectValue(Quaternionf.Identity));
+        }
+
+        [Fact]
+        public void Input_axis_projects_values_and_triggers()
+        {
+            var roll = Board(PlateOrientation.RalbeRelWall).GetInputAxes()[2];
+            var trigger = new KeyTrigger { MinValue = 10, MaxValue = 30 };
+            roll.ProjectTrigger(ref trigger);
+            Assert.Equal((-80f, -60f), (trigger.MinValue, trigger.MaxValue));
+            roll.UnprojectTrigger(ref trigger);
+            Assert.Equal((10f, 30f), (trigger.MinValue, trigger.MaxValue), new ToleranceComparer());
+
+            // The twist angle is wrapped into [-π, π] before the offset is added.
+            Assert.Equal(0f, roll.ProjectValue(Turn(new Vector3f(0, 0, 1), halfPi)), 4);
+            Assert.Equal(-2 * halfPi, roll.ProjectValue(Turn(new Vector3f(0, 0, 1), 3 * halfPi)), 4);
+            var euler = new InputAxis { Mode = AxisMode.Euler, RealAxis = new Vector3f(0, 0, 1), Offset = 1 };
+            Assert.Equal(1 + halfPi, euler.ProjectValue(Turn(new Vector3f(0, 0, 1), halfPi)), 4);
+            Assert.Throws<ArgumentOutOfRangeException>(() => new InputAxis { Mode = AxisMode.Circular }.ProjectValue(Quaternionf.Identity));
+        }
+
+        [Fact]
+        public void Fitting_axis_is_found_with_its_inversion_and_links_update()
+        {
+            var axes = Board(PlateOrientation.RalbeRelCeil).GetMouseMotionLinkAxes();
+            var link = MotionLink.Empty;
+            link.Update(axes[1], true);
+            Assert.Equal(new Vector3f(0, 1, 0), link.RealAxis);
+            Assert.Equal(AxisMode.Circular, link.AxisMode);
+
+            var found = axes.GetFittingInversionMotionAxis(link);
+            Assert.Equal((axes[1].Title, true), (found.Value.Item1.Title, found.Value.Item2));
+            link.Update(axes[0]);
+            Assert.Equal((axes[0].Title, false), (axes.GetFittingInversionMotionAxis(link).Value.Item1.Title, axes.GetFittingInversionMotionAxis(link).Value.Item2));
+            link.RealAxis = new Vector3f(1, 0, 0);
+            Assert.Null(axes.GetFittingInversionMotionAxis(link));
+        }
+
+        private sealed class ToleranceComparer : System.Collections.Generic.IEqualityComparer<(float, float)>
+        {
+            public bool Equals((float, float) a, (float, float) b) => Math.Abs(a.Item1 - b.Item1) < 1e-4 && Math.Abs(a.Item2 - b.Item2) < 1e-4;
+            public int GetHashCode((float, float) obj) => 0;
+        }
+    }
+}
