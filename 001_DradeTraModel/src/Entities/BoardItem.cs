@@ -676,7 +676,7 @@ namespace DradeTra.Model.Entities
         /// <summary>
         /// Each pairing gets a fresh token source, so a cancelled earlier pairing does not stop the
         /// new read sequence. Handlers are attached before StartAsync so that the resulting status
-        /// change is caught. Any status other than Stopped or Working is read right away.
+        /// change is caught. Any status other than Disconnected or Connecting is read right away.
         /// </summary>
         private async Task PairPeripheralAsyncIfNeeded()
         {

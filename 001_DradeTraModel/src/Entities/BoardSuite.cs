@@ -259,7 +259,7 @@ namespace DradeTra.Model.Entities
             if (Package.IsDesignMode)
                 return new BoardSuite(new MemoryKeyValueBarrel());
             return new BoardSuite(new StreamKeyValueBarrel(
-                UrlManager.GetStorageUri("UserSettings.keys").AbsolutePath));
+                UrlManager.GetStorageUri("UserSettings.keys").LocalPath));
         }
 
         private void Central_PeripheralsChanged(object sender, PeripheralsEventArgs e)

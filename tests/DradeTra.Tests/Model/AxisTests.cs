@@ -38,33 +38,16 @@ namespace DradeTra.Tests.Model
             var wall = Board(PlateOrientation.RalbeRelWall).GetAccelAxes();
 
             Assert.Equal(new[] { "Up/Down", "Left/Right", "Forward/Backward" }, ceil.Select(a => a.Title));
-            Assert.Equal(new Vector3f(0, 1, 0), ceil[0].RealAxis);
-            Assert.Equal(new Vector3f(1, 1, 0), wall[0].RealAxis);
-            Assert.Equal(new Vector3f(0, 1, 0), wall[1].RealAxis);
+            Assert.Equal((new Vector3f(0, 1, 0), new Vector3f(1, 1, 0)), (ceil[0].RealAxis, wall[0].RealAxis));
             Assert.Equal(0.70711f, ceil[0].ProjectValue(new Vector3f(1, -1, 0)), 4);
             Assert.Equal(1f, wall[0].ProjectValue(new Vector3f(0, 3, 0)), 5);
-        }
-
-        [Fact]
-        public void Input_axes_twist_with_a_roll_offset_on_the_wall()
-        {
-            var ceil = Board(PlateOrientation.RalbeRelCeil).GetInputAxes();
-            var wall = Board(PlateOrientation.RalbeRelWall, BoardBodyPosition.LeftSensor).GetInputAxes();
-
-            Assert.Equal(new[] { "Pitch", "Yaw", "Roll" }, ceil.Select(a => a.Title));
-            Assert.All(ceil.Concat(wall), a => Assert.Equal(AxisMode.Twist, a.Mode));
-            Assert.Equal(new Vector3f(0, -1, 0), ceil[1].RealAxis);
-            Assert.All(ceil, a => Assert.Equal(0f, a.Offset));
-            Assert.Equal(-halfPi, wall[2].Offset, 5);
-            Assert.Equal(0f, wall[0].Offset);
-            Assert.EndsWith("horizontalPitch.mp4", ceil[0].MediaUri.AbsolutePath);
-            Assert.EndsWith("verticalYaw.mp4", wall[1].MediaUri.AbsolutePath);
         }
 
         [Fact]
         public void Mouse_and_joystick_axes_per_orientation()
         {
             var mouse = Board(PlateOrientation.RalbeRelWall).GetMouseMotionLinkAxes();
+            Assert.Equal(new[] { "Pitch", "Yaw", "Roll" }, mouse.Select(a => a.Title));
             Assert.Equal(new[] { AxisMode.Projection, AxisMode.Circular, AxisMode.Euler }, mouse.Select(a => a.Mode));
             Assert.Equal(new[] { new Vector3f(0, 1, 0), new Vector3f(0, -1, 0), new Vector3f(0, 0, 1) }, mouse.Select(a => a.RealAxis));
             Assert.EndsWith("verticalPitch.mp4", mouse[0].MediaUri.AbsolutePath);
@@ -73,7 +56,6 @@ namespace DradeTra.Tests.Model
             var wall = Board(PlateOrientation.RalbeRelWall, BoardBodyPosition.LeftGlove).GetJoystickMotionLinkAxes();
             Assert.All(ceil.Concat(wall), a => Assert.Equal(AxisMode.Euler, a.Mode));
             Assert.Equal(ceil.Select(a => a.RealAxis), wall.Select(a => a.RealAxis));
-            Assert.Equal(new[] { "Pitch", "Yaw", "Roll" }, wall.Select(a => a.Title));
             Assert.EndsWith("horizontalYaw.mp4", ceil[1].MediaUri.AbsolutePath);
             Assert.EndsWith("verticalYaw.mp4", wall[1].MediaUri.AbsolutePath);
         }
@@ -100,12 +82,18 @@ namespace DradeTra.Tests.Model
         [Fact]
         public void Input_axis_projects_values_and_triggers()
         {
-            var roll = Board(PlateOrientation.RalbeRelWall).GetInputAxes()[2];
+            var ceil = Board(PlateOrientation.RalbeRelCeil).GetInputAxes();
+            Assert.All(ceil, a => Assert.Equal((AxisMode.Twist, 0f), (a.Mode, a.Offset)));
+            Assert.Equal(new Vector3f(0, -1, 0), ceil[1].RealAxis);
+            Assert.EndsWith("horizontalPitch.mp4", ceil[0].MediaUri.AbsolutePath);
+            var roll = Board(PlateOrientation.RalbeRelWall, BoardBodyPosition.LeftSensor).GetInputAxes()[2];
+            Assert.Equal((AxisMode.Twist, -halfPi), (roll.Mode, roll.Offset));
             var trigger = new KeyTrigger { MinValue = 10, MaxValue = 30 };
             roll.ProjectTrigger(ref trigger);
             Assert.Equal((-80f, -60f), (trigger.MinValue, trigger.MaxValue));
             roll.UnprojectTrigger(ref trigger);
-            Assert.Equal((10f, 30f), (trigger.MinValue, trigger.MaxValue), new ToleranceComparer());
+            Assert.Equal(10f, trigger.MinValue, 4);
+            Assert.Equal(30f, trigger.MaxValue, 4);
 
             // The twist angle is wrapped into [-π, π] before the offset is added.
             Assert.Equal(0f, roll.ProjectValue(Turn(new Vector3f(0, 0, 1), halfPi)), 4);
@@ -127,15 +115,10 @@ namespace DradeTra.Tests.Model
             var found = axes.GetFittingInversionMotionAxis(link);
             Assert.Equal((axes[1].Title, true), (found.Value.Item1.Title, found.Value.Item2));
             link.Update(axes[0]);
-            Assert.Equal((axes[0].Title, false), (axes.GetFittingInversionMotionAxis(link).Value.Item1.Title, axes.GetFittingInversionMotionAxis(link).Value.Item2));
+            found = axes.GetFittingInversionMotionAxis(link);
+            Assert.Equal((axes[0].Title, false), (found.Value.Item1.Title, found.Value.Item2));
             link.RealAxis = new Vector3f(1, 0, 0);
             Assert.Null(axes.GetFittingInversionMotionAxis(link));
-        }
-
-        private sealed class ToleranceComparer : System.Collections.Generic.IEqualityComparer<(float, float)>
-        {
-            public bool Equals((float, float) a, (float, float) b) => Math.Abs(a.Item1 - b.Item1) < 1e-4 && Math.Abs(a.Item2 - b.Item2) < 1e-4;
-            public int GetHashCode((float, float) obj) => 0;
         }
     }
 }

@@ -21,34 +21,41 @@ namespace DradeTra.Tests.Model
             this.fx = fx;
         }
 
-        /// <summary>
-        /// The detectors post progress to the context they are made on, as a host's UI thread has.
-        /// </summary>
+        // The detectors post progress to the context they are made on, as on a host's UI thread.
         private static (AccelAxisDetector, MotionAxisDetector, SensorForceDetector) Make(BoardItem board, long forceTime)
         {
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-            try
-            {
-                return (new AccelAxisDetector(board) { ExpectedDirection = new Vector3f(-1, -1, -1) },
-                    new MotionAxisDetector(board, board.GetMouseMotionLinkAxes()),
-                    new SensorForceDetector(board, forceTime));
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(previous);
-            }
+            var made = (new AccelAxisDetector(board) { ExpectedDirection = new Vector3f(-1, -1, -1) },
+                new MotionAxisDetector(board, board.GetMouseMotionLinkAxes()), new SensorForceDetector(board, forceTime));
+            SynchronizationContext.SetSynchronizationContext(previous);
+            return made;
+        }
+
+        // Waits until the detectors gave their streams back and the board's layout writes are done.
+        private static async Task Released(BoardItem board)
+        {
+            var layout = board.Peripheral.StreamTimeslots;
+            await SuiteFixture.Until(() => !board.HasStream(BoardStreamType.LinearAcceleration)
+                && !board.HasStream(BoardStreamType.TaredQuaternion) && !board.HasStream(BoardStreamType.SensorsState)
+                && layout.Value.LinearAcceleration + layout.Value.TaredQuaternion + layout.Value.SensorsState == 0, 3000);
+            await Task.Delay(200);
         }
 
         [Fact]
         public async Task Detectors_find_values_in_board_streams()
         {
             var board = await fx.Working(0);
-            var (accel, motion, force) = Make(board, 4000);
+            var (accel, motion, force) = Make(board, 3000);
+            var layout = board.Peripheral.StreamTimeslots;
 
+            // Started and ended one by one: the mock board's register keeps whichever write ends last.
             accel.Start();
+            await SuiteFixture.Until(() => layout.Value.LinearAcceleration > 0);
             motion.Start();
+            await SuiteFixture.Until(() => layout.Value.TaredQuaternion > 0);
             force.Start();
+            await SuiteFixture.Until(() => layout.Value.SensorsState > 0);
             await SuiteFixture.Until(() => new[] { accel.Status, motion.Status, force.Status }.All(s => s == SensorDetectorStatus.Ended), 15000);
 
             var acceleration = Assert.IsType<Vector3f>(accel.DetectedValue);
@@ -59,8 +66,7 @@ namespace DradeTra.Tests.Model
             Assert.True(force.IsDetected);
             Assert.Equal(BoardDescriptor.SensorsCount, force.DetectedMinValue.Length);
             Assert.All(Enumerable.Range(0, BoardDescriptor.SensorsCount), i => Assert.True(force.DetectedMinValue[i] <= force.DetectedMaxValue[i]));
-            await SuiteFixture.Until(() => !board.HasStream(BoardStreamType.LinearAcceleration)
-                && !board.HasStream(BoardStreamType.TaredQuaternion) && !board.HasStream(BoardStreamType.SensorsState));
+            await Released(board);
         }
 
         [Fact]
@@ -68,19 +74,21 @@ namespace DradeTra.Tests.Model
         {
             var board = await fx.Working(0);
             var (accel, motion, force) = Make(board, 8000);
+            var layout = board.Peripheral.StreamTimeslots;
 
             accel.Start();
+            await SuiteFixture.Until(() => layout.Value.LinearAcceleration > 0);
             motion.Start();
+            await SuiteFixture.Until(() => layout.Value.TaredQuaternion > 0);
             force.Start();
-            await SuiteFixture.Until(() => board.HasStream(BoardStreamType.LinearAcceleration)
-                && board.HasStream(BoardStreamType.TaredQuaternion) && board.HasStream(BoardStreamType.SensorsState));
+            await SuiteFixture.Until(() => layout.Value.SensorsState > 0);
             accel.Cancel();
+            await SuiteFixture.Until(() => layout.Value.LinearAcceleration == 0, 3000);
             motion.Cancel();
+            await SuiteFixture.Until(() => layout.Value.TaredQuaternion == 0, 3000);
             force.Cancel();
 
-            await SuiteFixture.Until(() => !board.HasStream(BoardStreamType.LinearAcceleration)
-                && !board.HasStream(BoardStreamType.TaredQuaternion) && !board.HasStream(BoardStreamType.SensorsState), 3000);
-            await Task.Delay(100);
+            await Released(board);
             Assert.All(new[] { accel.Status, motion.Status, force.Status }, s => Assert.Equal(SensorDetectorStatus.Canceled, s));
         }
     }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using System.Threading;
 using System.Threading.Tasks;
 using DradeTra.Model;
 using DradeTra.Model.Entities;
@@ -49,7 +48,8 @@ namespace DradeTra.Tests.Model
                 // Every started mock board holds a pool thread for its stream loop.
                 ThreadPool.GetMinThreads(out var workers, out var ports);
                 ThreadPool.SetMinThreads(Math.Max(workers, 64), ports);
-                var folder = Path.Combine(Path.GetTempPath(), "DradeTraTests-" + Guid.NewGuid().ToString("N"));
+                // A space in the folder, as a user folder may have one.
+                var folder = Path.Combine(Path.GetTempPath(), "DradeTra Tests-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 host = new TestHost(folder);
                 Package.BoardProvider = host;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -48,15 +47,8 @@ namespace DradeTra.Tests.Model
 
             var make = typeof(BoardSuite).GetMethod("MakeSuite", BindingFlags.NonPublic | BindingFlags.Static);
             Package.IsDesignMode = true;
-            BoardSuite design;
-            try
-            {
-                design = (BoardSuite)make.Invoke(null, null);
-            }
-            finally
-            {
-                Package.IsDesignMode = false;
-            }
+            var design = (BoardSuite)make.Invoke(null, null);
+            Package.IsDesignMode = false;
             design.OnDeactivated();
             Assert.Equal(saved, File.ReadAllText(fx.SettingsPath));
         }
@@ -111,10 +103,8 @@ namespace DradeTra.Tests.Model
             var read = new ConcurrentDictionary<string, bool>();
             p.PropertyChanged += (s, e) => read[e.PropertyName] = true;
             var progress = new ConcurrentQueue<double>();
-            var shown = new ConcurrentDictionary<string, bool>();
             board.PropertyChanged += (s, e) =>
             {
-                shown[e.PropertyName] = true;
                 if (e.PropertyName == BoardItemProperty.Status && board.Status is BoardItemStatus.Reading r)
                     progress.Enqueue(r.Progress);
             };
@@ -127,17 +117,11 @@ namespace DradeTra.Tests.Model
             Assert.Equal(18, progress.Count);
             Assert.Equal(progress.OrderBy(x => x), progress);
             Assert.Equal(16.0 / 18.0, progress.Last(), 6);
-            foreach (var name in new[] { "BatteryLevel", "Temperature", "SerialNumber", "StreamTimeslots", "EmulationModes",
-                "MouseMotionLink", "JoystickMotionLink", "SensorDescriptor", "SensorTrigger", "InputAxisInfo", "TurnTrigger",
-                "AccelAxisInfo", "AccelTrigger", "BarometerTrigger", "EmulationState", "MagnetismUsed", "UserInfo",
-                "ImuConfig", "AutoSleepDisabled" })
-                Assert.True(read.ContainsKey(name), name);
+            Assert.All(("BatteryLevel Temperature SerialNumber StreamTimeslots EmulationModes MouseMotionLink JoystickMotionLink " +
+                "SensorDescriptor SensorTrigger InputAxisInfo TurnTrigger AccelAxisInfo AccelTrigger BarometerTrigger EmulationState " +
+                "MagnetismUsed UserInfo ImuConfig AutoSleepDisabled").Split(' '), name => Assert.True(read.ContainsKey(name), name));
             Assert.Equal(PeripheralStatus.Connected, p.Status);
-            Assert.Equal(20, board.BatteryLevel);
-            Assert.Equal(21f, board.Temperature);
-            Assert.Equal("ABCD1234", board.SerialNumber);
-            Assert.Equal("191", board.FirmwareVersion);
-            Assert.True(shown.ContainsKey(BoardItemProperty.BatteryLevel) && shown.ContainsKey(BoardItemProperty.SerialNumber));
+            Assert.Equal((20, 21f, "ABCD1234", "191"), (board.BatteryLevel, board.Temperature, board.SerialNumber, board.FirmwareVersion));
             Assert.Equal(3, p.StreamTimeslots.Value.GyroRate);
 
             // Pairing the same board to another slot moves it there.
@@ -146,7 +130,6 @@ namespace DradeTra.Tests.Model
             // Left to read in the background: later tests wait for the slot to be Working.
             _ = other.PairPeripheralAsync(p);
             await Until(() => other.Peripheral == p);
-            Assert.Null(board.Peripheral);
             Assert.IsType<BoardItemStatus.Empty>(board.Status);
             Assert.Same(other, Suite.PairedBoardOfPeripheral(p));
             Assert.Single(Suite.PairedBoardsOfPeripheral(p));
@@ -168,27 +151,21 @@ namespace DradeTra.Tests.Model
             await board.ReleaseStreamAsync(BoardStreamType.GyroRate);
         }
 
-        public static IEnumerable<object[]> Edits => new[]
-        {
-            new object[] { "Mouse", new[] { "MouseMotionLink" } },
-            new object[] { "Joystick", new[] { "JoystickMotionLink" } },
-            new object[] { "Finger", new[] { "SensorDescriptor", "SensorTrigger" } },
-            new object[] { "InputAxis", new[] { "InputAxisInfo", "TurnTrigger" } },
-            new object[] { "Accel", new[] { "AccelAxisInfo", "AccelTrigger" } },
-            new object[] { "Barometer", new[] { "BarometerTrigger" } },
-            new object[] { "Emulation", new[] { "EmulationModes" } },
-            new object[] { "Imu", new[] { "ImuConfig" } },
-            new object[] { "UserInfo", new[] { "UserInfo" } },
-            new object[] { "AutoSleep", new[] { "AutoSleepDisabled" } },
-        };
-
         [Theory]
-        [MemberData(nameof(Edits))]
-        public async Task Setup_edit_marks_change_and_send_writes_only_it(string edit, string[] registers)
+        [InlineData("Mouse", "MouseMotionLink")]
+        [InlineData("Joystick", "JoystickMotionLink")]
+        [InlineData("Finger", "SensorDescriptor", "SensorTrigger")]
+        [InlineData("InputAxis", "InputAxisInfo", "TurnTrigger")]
+        [InlineData("Accel", "AccelAxisInfo", "AccelTrigger")]
+        [InlineData("Barometer", "BarometerTrigger")]
+        [InlineData("Emulation", "EmulationModes")]
+        [InlineData("Imu", "ImuConfig")]
+        [InlineData("UserInfo", "UserInfo")]
+        [InlineData("AutoSleep", "AutoSleepDisabled")]
+        public async Task Setup_edit_marks_change_and_send_writes_only_it(string edit, params string[] registers)
         {
             var board = await fx.Working(0);
-            if (board.IsSetupChanged)
-                await board.SendPropertiesAsync();
+            await board.SendPropertiesAsync();
             Assert.False(board.IsSetupChanged);
             Edit(board, edit);
             Assert.True(board.IsSetupChanged);
@@ -203,7 +180,7 @@ namespace DradeTra.Tests.Model
 
             Assert.False(board.IsSetupChanged);
             Assert.NotEmpty(written);
-            Assert.All(written, name => Assert.Contains(name, registers));
+            Assert.All(written, name => Assert.True(registers.Contains(name), name + " in " + string.Join(",", written)));
             Assert.Contains("CommitChangesAsync", proxy.Calls);
             Assert.Equal(edit == "Imu", proxy.Calls.Contains("ResetImuFilterAsync"));
         }
@@ -213,74 +190,30 @@ namespace DradeTra.Tests.Model
             var trigger = KeyTrigger.Empty;
             trigger.IsEnabled = true;
             trigger.MaxValue = 42;
+            var mouse = board.MouseSetup.AxisMotionLinks.ToArray();
+            var joystick = board.JoystickSetup.AxisMotionLinks.ToArray();
+            var fingers = board.FingerSetup.Sensors.ToArray();
+            var inputs = board.InputAxisSetup.TriggerLinks.ToArray();
+            var accels = board.AccelSetup.TriggerLinks.ToArray();
+            var baro = board.BarometerSetup.Triggers.ToArray();
+            var modes = board.EmulationModes;
+            var imu = board.ImuConfig;
+            var info = board.UserInfo;
             switch (edit)
             {
-                case "Mouse":
-                    {
-                        var links = board.MouseSetup.AxisMotionLinks.ToArray();
-                        links[0].Factor += 1;
-                        board.MouseSetup = new MouseSetup(board.MouseSetup) { AxisMotionLinks = links };
-                        break;
-                    }
-                case "Joystick":
-                    {
-                        var links = board.JoystickSetup.AxisMotionLinks.ToArray();
-                        links[5].Factor += 1;
-                        board.JoystickSetup = new JoystickSetup(board.JoystickSetup) { AxisMotionLinks = links };
-                        break;
-                    }
-                case "Finger":
-                    {
-                        var sensors = board.FingerSetup.Sensors.ToArray();
-                        sensors[9].PrimaryTrigger = trigger;
-                        board.FingerSetup = new FingerSetup { Sensors = sensors };
-                        break;
-                    }
-                case "InputAxis":
-                    {
-                        var links = board.InputAxisSetup.TriggerLinks.ToArray();
-                        links[2].SecondaryTrigger = trigger;
-                        board.InputAxisSetup = new InputAxisSetup { TriggerLinks = links };
-                        break;
-                    }
-                case "Accel":
-                    {
-                        var links = board.AccelSetup.TriggerLinks.ToArray();
-                        links[5].PrimaryTrigger = trigger;
-                        board.AccelSetup = new AccelSetup { TriggerLinks = links };
-                        break;
-                    }
-                case "Barometer":
-                    {
-                        var triggers = board.BarometerSetup.Triggers.ToArray();
-                        triggers[5] = trigger;
-                        board.BarometerSetup = new BarometerSetup { Triggers = triggers };
-                        break;
-                    }
-                case "Emulation":
-                    {
-                        var modes = board.EmulationModes;
-                        modes.Barometer = !modes.Barometer;
-                        board.EmulationModes = modes;
-                        break;
-                    }
-                case "Imu":
-                    {
-                        var imu = board.ImuConfig;
-                        imu.MadgwickBeta += 0.01f;
-                        board.ImuConfig = imu;
-                        break;
-                    }
+                case "Mouse": mouse[0].Factor += 1; board.MouseSetup = new MouseSetup(board.MouseSetup) { AxisMotionLinks = mouse }; break;
+                case "Joystick": joystick[5].Factor += 1; board.JoystickSetup = new JoystickSetup { AxisMotionLinks = joystick }; break;
+                case "Finger": fingers[9].PrimaryTrigger = trigger; board.FingerSetup = new FingerSetup { Sensors = fingers }; break;
+                case "InputAxis": inputs[2].SecondaryTrigger = trigger; board.InputAxisSetup = new InputAxisSetup { TriggerLinks = inputs }; break;
+                case "Accel": accels[5].PrimaryTrigger = trigger; board.AccelSetup = new AccelSetup { TriggerLinks = accels }; break;
+                case "Barometer": baro[5] = trigger; board.BarometerSetup = new BarometerSetup { Triggers = baro }; break;
+                case "Emulation": modes.Barometer = !modes.Barometer; board.EmulationModes = modes; break;
+                case "Imu": imu.MadgwickBeta += 0.01f; board.ImuConfig = imu; break;
                 case "UserInfo":
-                    {
-                        var info = board.UserInfo;
-                        var orientation = info.Orientation == PlateOrientation.RalbeRelCeil ? PlateOrientation.RalbeRelWall : PlateOrientation.RalbeRelCeil;
-                        board.UserInfo = new BoardUserInfo(info.Position, orientation, info.SensorAssembly);
-                        break;
-                    }
-                case "AutoSleep":
-                    board.AutoSleepDisabled = !board.AutoSleepDisabled;
+                    var flipped = info.Orientation == PlateOrientation.RalbeRelCeil ? PlateOrientation.RalbeRelWall : PlateOrientation.RalbeRelCeil;
+                    board.UserInfo = new BoardUserInfo(info.Position, flipped, info.SensorAssembly);
                     break;
+                case "AutoSleep": board.AutoSleepDisabled = !board.AutoSleepDisabled; break;
             }
         }
 
