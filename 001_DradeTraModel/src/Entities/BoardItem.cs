@@ -760,11 +760,7 @@ namespace DradeTra.Model.Entities
                 await peripheral.ResetImuFilterAsync();
             }
 
-            // Compared by content: WriteIfChangedAsync compares arrays by reference and would
-            // always write.
-            var encodedUserInfo = userInfoCoder.Encode(userInfo);
-            if (!encodedUserInfo.SequenceEqual(peripheral.UserInfo.Value))
-                await peripheral.UserInfo.WriteAsync(encodedUserInfo);
+            await peripheral.UserInfo.WriteIfChangedAsync(userInfoCoder.Encode(userInfo));
 
             await peripheral.AutoSleepDisabled.WriteIfChangedAsync(autoSleepDisabled);
 

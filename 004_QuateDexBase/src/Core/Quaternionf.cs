@@ -8,7 +8,7 @@ namespace QuateDex.Base.Core
     /// Rotation quaternion with vector part X, Y, Z and scalar part W.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct Quaternionf : IEquatable<Quaternionf>
+    public struct Quaternionf
     {
         public float X;
         public float Y;
@@ -100,31 +100,6 @@ namespace QuateDex.Base.Core
                 a.W * b.Y - a.X * b.Z + a.Y * b.W + a.Z * b.X,
                 a.W * b.Z + a.X * b.Y - a.Y * b.X + a.Z * b.W,
                 a.W * b.W - a.X * b.X - a.Y * b.Y - a.Z * b.Z);
-        }
-
-        public static bool operator ==(Quaternionf a, Quaternionf b)
-        {
-            return a.Equals(b);
-        }
-
-        public static bool operator !=(Quaternionf a, Quaternionf b)
-        {
-            return !a.Equals(b);
-        }
-
-        public bool Equals(Quaternionf other)
-        {
-            return X == other.X && Y == other.Y && Z == other.Z && W == other.W;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Quaternionf other && Equals(other);
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(X, Y, Z, W);
         }
 
         public override string ToString()

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Threading.Tasks;
 
 namespace QuateDex.Base.Peripheral
@@ -16,9 +17,9 @@ namespace QuateDex.Base.Peripheral
         /// <returns></returns>
 		public async static Task WriteIfChangedAsync<T>(this IWritableRegister<T> register, T value)
 		{
-			// Compares with the cached Value, not a fresh device read. object.Equals boxes value
-			// types and treats two nulls as equal, which skips the write.
-			if (!Equals(register.Value, value))
+			// Compares with the cached Value, not a fresh device read. Arrays compare by content;
+			// two nulls count as equal, which skips the write.
+			if (!StructuralComparisons.StructuralEqualityComparer.Equals(register.Value, value))
 				await register.WriteAsync(value);
 		}
 	}
