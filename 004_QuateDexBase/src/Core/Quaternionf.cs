@@ -73,7 +73,10 @@ namespace QuateDex.Base.Core
         public void Decompose(Vector3f direction, out Quaternionf swing, out Quaternionf twist)
         {
             var projection = new Vector3f(X, Y, Z).Project(direction);
-            twist = new Quaternionf(projection.X, projection.Y, projection.Z, W);
+            // The twist's axis is turned along direction, so its angle has the sign of the turn.
+            twist = projection.Dot(direction) < 0
+                ? new Quaternionf(-projection.X, -projection.Y, -projection.Z, -W)
+                : new Quaternionf(projection.X, projection.Y, projection.Z, W);
             // A rotation of 180 degrees about an axis normal to direction has no twist part.
             twist = twist.Length > float.Epsilon ? twist.Normalized() : Identity;
             swing = this * twist.Conjugated();

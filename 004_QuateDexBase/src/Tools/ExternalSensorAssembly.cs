@@ -107,7 +107,7 @@ namespace QuateDex.Base.Tools
         {
             // Compares the pairs whatever order the dictionaries enumerate them in; the tag map
             // mirrors the index map, so comparing the index maps is enough.
-            return other != null && indexesToTags.Count == other.indexesToTags.Count && !indexesToTags.Except(other.indexesToTags).Any();
+            return indexesToTags.Count == other.indexesToTags.Count && !indexesToTags.Except(other.indexesToTags).Any();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using DradeTra.Tests.Model;
 using QuateDex.Base.Board;
 using QuateDex.Base.Board.Mock;
 using QuateDex.Base.Core;
@@ -14,15 +15,6 @@ namespace DradeTra.Tests.Base
 {
     public class MockBoardTests
     {
-        private static async Task WaitUntil(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-            {
-                await Task.Delay(50);
-            }
-            Assert.True(condition());
-        }
-
         [Fact]
         public async Task CentralStartScan_ListsFourBoardsWithUserInfoOfTheirPositions()
         {
@@ -41,7 +33,7 @@ namespace DradeTra.Tests.Base
             Assert.Equal(change.Inserted, central.Peripherals);
             var boards = central.Peripherals.Cast<BoardPeripheralMock>().ToArray();
             Assert.Equal(4, boards.Select(x => x.Id).Distinct().Count());
-            await WaitUntil(() => boards.All(x => x.UserInfo.Value.Length == 64));
+            await SuiteFixture.Until(() => boards.All(x => x.UserInfo.Value.Length == 64));
             var coder = new BoardUserInfoCoder();
             Assert.Equal(
                 new[] { BoardBodyPosition.LeftGlove, BoardBodyPosition.LeftSensor, BoardBodyPosition.RightGlove, BoardBodyPosition.RightSensor },
@@ -62,7 +54,7 @@ namespace DradeTra.Tests.Base
             await board.StartAsync();
             Assert.Equal(PeripheralStatus.Connected, board.Status);
             Assert.Contains(PeripheralProperty.Status, changes);
-            await WaitUntil(() => samples.Count >= 4);
+            await SuiteFixture.Until(() => samples.Count >= 4);
             await board.StopAsync();
 
             Assert.Equal(PeripheralStatus.Disconnected, board.Status);

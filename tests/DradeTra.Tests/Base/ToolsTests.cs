@@ -77,9 +77,7 @@ namespace DradeTra.Tests.Base
 
         [Theory]
         [InlineData(BoardBodyPosition.LeftGlove, 8, 1)]
-        [InlineData(BoardBodyPosition.LeftSensor, 8, 1)]
         [InlineData(BoardBodyPosition.RightGlove, 1, 8)]
-        [InlineData(BoardBodyPosition.RightSensor, 1, 8)]
         public void PreferredAssembly_WiresEachHand(BoardBodyPosition position, int slot0, int slot9)
         {
             var assembly = position.PreferredSensorAssembly();

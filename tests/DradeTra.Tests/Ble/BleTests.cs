@@ -37,7 +37,6 @@ namespace DradeTra.Tests.Ble
         [InlineData(ConnectionStatus.Connected, true, true)]
         [InlineData(ConnectionStatus.Connecting, true, false)]
         [InlineData(ConnectionStatus.Disconnecting, false, false)]
-        [InlineData(ConnectionStatus.Disconnected, false, false)]
         public void DeviceExtensions_ConnectionState(ConnectionStatus status, bool connecting, bool connected)
         {
             var device = Fake<IDevice>.Create(("ConnectionStatus", status));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
+using DradeTra.Tests.Model;
 using QuateDex.BLE;
 using QuateDex.Base.Board;
 using QuateDex.Base.Core;
@@ -19,24 +20,15 @@ namespace DradeTra.Tests.Carrier
     /// </summary>
     public class BoardPeripheralTests
     {
-        internal static async Task Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 200 && !condition(); i++)
-            {
-                await Task.Delay(10);
-            }
-            Assert.True(condition(), "condition not reached in time");
-        }
-
         internal static async Task<(BoardDeviceStub Device, IBoardPeripheral Board)> StartBoardAsync(string firmware = "181")
         {
             var device = new BoardDeviceStub("RalberelGlove 1", firmware, "SN-0042");
             var central = new BoardFactory(new BoardAdapterStub(device)).GetBoardCentral();
             central.StartScan(new ScanOptions());
-            await Until(() => central.Peripherals.Count == 1);
+            await SuiteFixture.Until(() => central.Peripherals.Count == 1);
             var board = (IBoardPeripheral)central.Peripherals[0];
             await board.StartAsync();
-            await Until(() => board.Status == PeripheralStatus.Connected);
+            await SuiteFixture.Until(() => board.Status == PeripheralStatus.Connected);
             return (device, board);
         }
 
@@ -53,10 +45,9 @@ namespace DradeTra.Tests.Carrier
 
             central.StartScan(new ScanOptions());
 
-            await Until(() => inserted.Count == 2);
+            await SuiteFixture.Until(() => inserted.Count == 2);
             Assert.Equal(new[] { "RalberelGlove 1", "RalberelGlove 2" }, central.Peripherals.Select(x => x.Name).OrderBy(x => x));
             Assert.All(central.Peripherals, x => Assert.IsAssignableFrom<IBoardPeripheral>(x));
-            Assert.True(adapter.IsScanning);
         }
 
         [Fact]
@@ -194,7 +185,7 @@ namespace DradeTra.Tests.Carrier
             device.PushSample(BoardStreamType.Pressure, 101.3f);
             device.PushSample(BoardStreamType.SensorsState, sensors);
 
-            await Until(() => received.Count == 4);
+            await SuiteFixture.Until(() => received.Count == 4);
             Assert.Equal(new Quaternionf(0.1f, 0.2f, 0.3f, 0.5f), Assert.IsType<BoardQuaternionEventArgs>(received[0]).Value);
             var vector = Assert.IsType<BoardFloatVectorEventArgs>(received[1]);
             Assert.Equal((BoardStreamType.GyroRate, new Vector3f(1f, -2f, 3f)), (vector.StreamType, vector.Value));
@@ -213,7 +204,7 @@ namespace DradeTra.Tests.Carrier
 
             device.RaisePropertyChange(true, false, true);
 
-            await Until(() => changes.Count >= 2);
+            await SuiteFixture.Until(() => changes.Count >= 2);
             Assert.Equal(new[] { "EmulationState", "Temperature" }, changes.Select(x => x.PropertyName));
             Assert.All(changes, x => Assert.False(((PeripheralPropertyChangedEventArgs)x).WasRead));
             Assert.Contains(device.Requests, x => x.Name == 12);

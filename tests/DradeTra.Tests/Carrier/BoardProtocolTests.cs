@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using DradeTra.Tests.Model;
 using QuateDex.Base.Board;
 using QuateDex.Base.Peripheral;
 using QuateDex.Stubs.BoardDevice;
@@ -62,7 +63,7 @@ namespace DradeTra.Tests.Carrier
             device.PushSample(BoardStreamType.GyroRate, 1f, 2f);
             device.PushSample(BoardStreamType.TaredAltitude, float.NaN);
 
-            await BoardPeripheralTests.Until(() => received.Count == 1);
+            await SuiteFixture.Until(() => received.Count == 1);
             var value = Assert.IsType<BoardFloatValueEventArgs>(received[0]);
             Assert.Equal((BoardStreamType.TaredAltitude, 0f), (value.StreamType, value.Value));
         }

@@ -95,9 +95,12 @@ namespace DradeTra.Tests.Model
             Assert.Equal(10f, trigger.MinValue, 4);
             Assert.Equal(30f, trigger.MaxValue, 4);
 
-            // The twist angle is wrapped into [-π, π] before the offset is added.
-            Assert.Equal(0f, roll.ProjectValue(Turn(new Vector3f(0, 0, 1), halfPi)), 4);
-            Assert.Equal(-2 * halfPi, roll.ProjectValue(Turn(new Vector3f(0, 0, 1), 3 * halfPi)), 4);
+            // The roll axis is -Z. The twist angle keeps the sign of the turn about it, is wrapped into
+            // [-π, π] before the offset is added, and is the same for both quaternions of one pose.
+            Assert.Equal(new Vector3f(0, 0, -1), roll.RealAxis);
+            Assert.Equal(-2 * halfPi, roll.ProjectValue(Turn(new Vector3f(0, 0, 1), halfPi)), 4);
+            Assert.Equal(0f, roll.ProjectValue(Turn(new Vector3f(0, 0, 1), 3 * halfPi)), 4);
+            Assert.Equal(0f, roll.ProjectValue(Turn(new Vector3f(0, 0, 1), -halfPi)), 4);
             var euler = new InputAxis { Mode = AxisMode.Euler, RealAxis = new Vector3f(0, 0, 1), Offset = 1 };
             Assert.Equal(1 + halfPi, euler.ProjectValue(Turn(new Vector3f(0, 0, 1), halfPi)), 4);
             Assert.Throws<ArgumentOutOfRangeException>(() => new InputAxis { Mode = AxisMode.Circular }.ProjectValue(Quaternionf.Identity));

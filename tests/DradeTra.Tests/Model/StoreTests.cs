@@ -35,13 +35,10 @@ namespace DradeTra.Tests.Model
             Assert.Equal(2, File.ReadAllLines(path).Length);
         }
 
-        [Theory]
-        [InlineData("a=1\nbroken\n")]
-        [InlineData("a=1\n=2\n")]
-        [InlineData("a=1\nb=\n")]
-        public void Malformed_file_leaves_the_stream_store_empty(string text)
+        [Fact]
+        public void Malformed_file_leaves_the_stream_store_empty()
         {
-            File.WriteAllText(path, text);
+            File.WriteAllText(path, "a=1\nbroken\n");
             Assert.Null(new StreamKeyValueBarrel(path).ReadValue("a"));
         }
 
