@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -24,7 +25,21 @@ namespace DradeTra.Example
     /// </summary>
     public sealed class Program : IBoardProvider, IWiredProvider, IFileManager, ILoggerProvider, ILogger, IImageFetcher<string>
     {
-        public static async Task<int> Main(string[] args)
+        /// <summary>
+        /// Runs the host on the main thread with a context that, as a UI thread's does, runs posted work there
+        /// one item at a time.
+        /// </summary>
+        public static int Main(string[] args)
+        {
+            var context = new MainThreadContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            var run = RunAsync(args);
+            run.ContinueWith(x => context.Complete(), TaskScheduler.Default);
+            context.RunPosted();
+            return run.GetAwaiter().GetResult();
+        }
+
+        private static async Task<int> RunAsync(string[] args)
         {
             var dataFolder = Path.GetFullPath(args.Length > 0 ? args[0] : "data");
             Directory.CreateDirectory(dataFolder);
@@ -45,7 +60,6 @@ namespace DradeTra.Example
             DradeTra.Model.Package.BoardProvider = host;
             DradeTra.Model.Package.WiredProvider = host;
             DradeTra.Model.Package.FileManager = host;
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 
             var menu = new MainMenuModel<string>(BoardSuite.Suite, host);
             Console.WriteLine($"{menu.ProductName} {menu.ProductVersion}, data folder {dataFolder}");
@@ -71,6 +85,8 @@ namespace DradeTra.Example
                     Console.WriteLine($"[{item.Title}] paired again from the saved settings");
                 }
                 await Until(() => item.Board.Status is BoardItemStatus.Working, 20000);
+                // Lets the item's own updates, posted to this thread, run before it is printed.
+                await Task.Delay(100);
                 Console.WriteLine($"[{item.Title}] status {item.Board.Status.GetType().Name}");
                 foreach (var paragraph in item.BaseInfo)
                 {
@@ -105,6 +121,23 @@ namespace DradeTra.Example
             for (var waited = 0; !condition() && waited < timeoutMs; waited += 50)
             {
                 await Task.Delay(50);
+            }
+        }
+
+        private sealed class MainThreadContext : SynchronizationContext
+        {
+            private readonly BlockingCollection<(SendOrPostCallback, object)> posted = new BlockingCollection<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) => posted.Add((d, state));
+
+            public void Complete() => posted.CompleteAdding();
+
+            public void RunPosted()
+            {
+                foreach (var (callback, state) in posted.GetConsumingEnumerable())
+                {
+                    callback(state);
+                }
             }
         }
 
