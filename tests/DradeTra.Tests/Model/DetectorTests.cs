@@ -7,6 +7,7 @@ using DradeTra.Model.SensorAxes;
 using DradeTra.Model.SensorDetectors;
 using QuateDex.Base.Board;
 using QuateDex.Base.Core;
+using QuateDex.Base.Peripheral;
 using Xunit;
 
 namespace DradeTra.Tests.Model
@@ -42,6 +43,17 @@ namespace DradeTra.Tests.Model
             await Task.Delay(200);
         }
 
+        // Started one by one: the mock board's register keeps whichever write ends last.
+        private static async Task StartOneByOne(AccelAxisDetector accel, MotionAxisDetector motion, SensorForceDetector force, IWritableRegister<StreamTimeslots> layout)
+        {
+            accel.Start();
+            await SuiteFixture.Until(() => layout.Value.LinearAcceleration > 0);
+            motion.Start();
+            await SuiteFixture.Until(() => layout.Value.TaredQuaternion > 0);
+            force.Start();
+            await SuiteFixture.Until(() => layout.Value.SensorsState > 0);
+        }
+
         [Fact]
         public async Task Detectors_find_values_in_board_streams()
         {
@@ -49,13 +61,7 @@ namespace DradeTra.Tests.Model
             var (accel, motion, force) = Make(board, 3000);
             var layout = board.Peripheral.StreamTimeslots;
 
-            // Started and ended one by one: the mock board's register keeps whichever write ends last.
-            accel.Start();
-            await SuiteFixture.Until(() => layout.Value.LinearAcceleration > 0);
-            motion.Start();
-            await SuiteFixture.Until(() => layout.Value.TaredQuaternion > 0);
-            force.Start();
-            await SuiteFixture.Until(() => layout.Value.SensorsState > 0);
+            await StartOneByOne(accel, motion, force, layout);
             await SuiteFixture.Until(() => new[] { accel.Status, motion.Status, force.Status }.All(s => s == SensorDetectorStatus.Ended), 15000);
 
             var acceleration = Assert.IsType<Vector3f>(accel.DetectedValue);
@@ -76,12 +82,7 @@ namespace DradeTra.Tests.Model
             var (accel, motion, force) = Make(board, 8000);
             var layout = board.Peripheral.StreamTimeslots;
 
-            accel.Start();
-            await SuiteFixture.Until(() => layout.Value.LinearAcceleration > 0);
-            motion.Start();
-            await SuiteFixture.Until(() => layout.Value.TaredQuaternion > 0);
-            force.Start();
-            await SuiteFixture.Until(() => layout.Value.SensorsState > 0);
+            await StartOneByOne(accel, motion, force, layout);
             accel.Cancel();
             await SuiteFixture.Until(() => layout.Value.LinearAcceleration == 0, 3000);
             motion.Cancel();
