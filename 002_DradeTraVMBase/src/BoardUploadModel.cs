@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DradeTra.Model.Core;
 using DradeTra.Model.Entities;
+using DradeTra.VM.Core;
 using QuateDex.Base;
 
 namespace DradeTra.VM.Base

@@ -9,7 +9,7 @@ namespace DradeTra.VM.Base
     /// <summary>
     /// Base of the motion setup screens: a board, the setup copy being edited and what it offers.
     /// </summary>
-    public abstract class MotionSetupModel<TImage, TSetup>
+    public abstract class MotionSetupModel<ImageSourceType, TSetup>
         where TSetup : IMotionSetup
     {
         protected MotionSetupModel(
@@ -17,7 +17,7 @@ namespace DradeTra.VM.Base
             TSetup motionSetup,
             IReadOnlyList<MotionAxis> axes,
             IReadOnlyList<IEnclosureProvider> enclosureProviders,
-            IImageFetcher<TImage> imageFetcher)
+            IImageFetcher<ImageSourceType> imageFetcher)
         {
             Board = board;
             MotionSetup = motionSetup;
@@ -34,7 +34,7 @@ namespace DradeTra.VM.Base
 
         public IReadOnlyList<IEnclosureProvider> EnclosureProviders { get; }
 
-        public IImageFetcher<TImage> ImageFetcher { get; }
+        public IImageFetcher<ImageSourceType> ImageFetcher { get; }
 
         /// <summary>
         /// Writes the edited setup back to the board.

@@ -6,11 +6,11 @@ namespace DradeTra.VM.Base
     /// <summary>
     /// One bindable line of a board screen: title, detail, tinted icon and an optional command.
     /// </summary>
-    public class ParagraphModel<T> : INotifyPropertyChanged
+    public class ParagraphModel<ImageSource> : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private readonly IImageFetcher<T> imageFetcher;
+        private readonly IImageFetcher<ImageSource> imageFetcher;
         private string title;
         private string detail;
         private ImageName iconName;
@@ -19,12 +19,12 @@ namespace DradeTra.VM.Base
         private bool isVisible = true;
         private ICommand command;
 
-        public ParagraphModel(IImageFetcher<T> imageFetcher)
+        public ParagraphModel(IImageFetcher<ImageSource> imageFetcher)
         {
             this.imageFetcher = imageFetcher;
         }
 
-        public T Icon => imageFetcher.GetImage(iconName, iconColor);
+        public ImageSource Icon => imageFetcher.GetImage(iconName, iconColor);
 
         public string Title
         {

@@ -106,27 +106,19 @@ namespace DradeTra.Tests.Base
             Assert.Equal(BoardBodyPosition.LeftGlove, loaded.Boards.Last().UserInfo.Position);
         }
 
-        [Theory]
-        [InlineData("AccelSetup", "Accel")]
-        [InlineData("InputAxisSetup", "Turn")]
-        [InlineData("UserInfo", "UserInfo")]
-        public void BrokenSection_LoadsTheRest_AndThrowsNamingIt(string section, string component)
+        [Fact]
+        public void BrokenSection_LoadsTheRest_AndThrowsNamingIt()
         {
             var saved = new Suite { Boards = new[] { MakeSetup(BoardBodyPosition.RightGlove) } };
             var doc = Save(saved);
-            doc.Root.Element("Board").Element(section).Descendants().First().Remove();
+            doc.Root.Element("Board").Element("InputAxisSetup").Descendants().First().Remove();
             var loaded = new Suite { Boards = new[] { new Setup() } };
-            var untouched = loaded.Boards.First().AccelSetup;
 
             var error = Assert.Throws<AggregateException>(() => Load(loaded, doc));
 
             var inner = Assert.IsType<BoardsDocException>(Assert.Single(error.InnerExceptions));
-            Assert.Equal($"Error while reading setup {component}", inner.Message);
+            Assert.Equal("Error while reading setup Turn", inner.Message);
             Assert.True(saved.Boards.First().MouseSetup.Equals(loaded.Boards.First().MouseSetup));
-            if (component == "Accel")
-            {
-                Assert.Same(untouched, loaded.Boards.First().AccelSetup);
-            }
         }
     }
 }

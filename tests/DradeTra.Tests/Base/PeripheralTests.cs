@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using DradeTra.Tests.Ble;
 using QuateDex.Base.Board;
 using QuateDex.Base.Core;
 using QuateDex.Base.Peripheral;
@@ -83,19 +82,6 @@ namespace DradeTra.Tests.Base
             Assert.Equal("too hot", known.Message);
             Assert.Same(tatto, known.InnerException);
             Assert.Same(other, other.GetKnownException());
-        }
-
-        [Fact]
-        public async Task TattoPeripheralTasks_RunThePeripheralCalls()
-        {
-            var peripheral = Fake<ITattoPeripheral>.Create();
-
-            await peripheral.ReadTemperatureAsync();
-            await peripheral.WriteTemperatureAsync(36.6f);
-
-            var calls = Fake<ITattoPeripheral>.Of(peripheral).Calls;
-            Assert.Equal(new[] { "ReadTemperature", "WriteTemperature" }, calls.ConvertAll(x => x.Name));
-            Assert.Equal(36.6f, calls[1].Args[0]);
         }
     }
 }

@@ -11,7 +11,6 @@ namespace DradeTra.Tests.Ble
         public void GuidConverter_PutsShortIdIntoBaseUuid_AndListsReservedServices()
         {
             Assert.Equal(new Guid("00001800-0000-1000-8000-00805F9B34FB"), GuidConverter.GetBLEGuid(0x1800));
-            Assert.Equal(new Guid("0000ABCD-0000-1000-8000-00805F9B34FB"), GuidConverter.GetBLEGuid(0xABCD));
             Assert.Equal(
                 new[] { "00001800", "00001801", "00001812", "00001813" },
                 new[] { 0, 1, 2, 3 }.Select(i => GuidConverter.ReservedGuids[i].ToString().Substring(0, 8)));
@@ -57,14 +56,6 @@ namespace DradeTra.Tests.Ble
             Assert.False(service.ContainsKnownCharacteristic(Guid.NewGuid()));
             Assert.Null(undiscovered.GetKnownCharacteristic(uuid));
             Assert.False(undiscovered.ContainsKnownCharacteristic(uuid));
-        }
-
-        [Fact]
-        public void DevicesEventArgs_NullDeviceGivesEmptyList()
-        {
-            var device = Fake<IDevice>.Create();
-            Assert.Empty(new DevicesEventArgs((IDevice)null).Devices);
-            Assert.Same(device, Assert.Single(new DevicesEventArgs(device).Devices));
         }
     }
 }

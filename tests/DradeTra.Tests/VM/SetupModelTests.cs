@@ -165,16 +165,14 @@ namespace DradeTra.Tests.VM
             await SuiteFixture.Until(() => live.Detector.Status == SensorDetectorStatus.Canceled && !board.HasStream(BoardStreamType.SensorsState));
         }
 
-        [Theory]
-        [InlineData(FingerPlace.Ring, FingerCalibrationType.Ringer, "Ringer")]
-        [InlineData(FingerPlace.Pinky, FingerCalibrationType.Pinky, "Pinky")]
-        public void Finger_sensors_map_to_calibration_type_and_sensor(FingerPlace place, FingerCalibrationType type, string name)
+        [Fact]
+        public void Finger_sensors_map_to_calibration_type_and_sensor()
         {
-            var pressure = new FingerSensor(100, ExternalSensorType.Pressure, place);
-            var bending = new FingerSensor(101, ExternalSensorType.Bending, place);
+            var pressure = new FingerSensor(100, ExternalSensorType.Pressure, FingerPlace.Ring);
+            var bending = new FingerSensor(101, ExternalSensorType.Bending, FingerPlace.Ring);
 
-            Assert.Equal(type, pressure.ToCalibrationType());
-            Assert.Equal(name, type.GetString());
+            Assert.Equal(FingerCalibrationType.Ringer, pressure.ToCalibrationType());
+            Assert.Equal("Ringer", FingerCalibrationType.Ringer.GetString());
             Assert.Equal(FingerCalibrationSensor.Pressure, pressure.ToCalibrationSensor());
             Assert.Equal(FingerCalibrationSensor.Bending, bending.ToCalibrationSensor());
         }

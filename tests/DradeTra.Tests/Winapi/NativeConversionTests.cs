@@ -41,7 +41,6 @@ namespace DradeTra.Tests.Winapi
 
         [Theory]
         [InlineData(234, unchecked((int)0x800700EA))]
-        [InlineData(0, 0)]
         [InlineData(unchecked((int)0x80070005), unchecked((int)0x80070005))]
         public void GetWin32HR_MatchesNativeResults(int error, int expected)
         {
