@@ -19,7 +19,7 @@ namespace DradeTra.Model.SensorAxes
         public Vector3f RealAxis { get; set; }
 
         // Get the length of the projection of the
-        // real axis on the specified axis.
+        // specified axis on the real axis.
         public float ProjectValue(Vector3f axis)
         {
             // The result is the length of the projection, so it is never negative and does not
@@ -75,9 +75,7 @@ namespace DradeTra.Model.SensorAxes
                 {
                     switch(axisIndex)
                     {
-                        // The axis (1,1,0) is not unit length, so projections onto it or from it
-                        // are not scaled like those of the other axes.
-                        case 0: return new Vector3f(+1, +1, 0);
+                        case 0: return new Vector3f(+1, 0, 0);
                         case 1: return new Vector3f(0, +1, 0);
                         case 2: return new Vector3f(0, 0, +1);
                         default:

@@ -36,7 +36,7 @@ namespace QuateDex.Base.Board
         public static KeyTrigger Empty => new KeyTrigger
         {
             IsEnabled = false,
-            Target = KeyTarget.Keyboard,
+            Target = KeyTarget.Joystick,
             Limit = 0,
             MinValue = 0,
             MaxValue = 0,

@@ -64,12 +64,9 @@ namespace QuateDex.Base.BoardSetup
 
         #region IEquatable<T> 
 
-        /// <summary>
-        /// Mode is not compared, so links that differ only in mode are treated as equal.
-        /// </summary>
         public bool Equals(InputAxisLink other)
         {
-            return IsEnabled == other.IsEnabled && RealAxis == other.RealAxis &&
+            return IsEnabled == other.IsEnabled && Mode == other.Mode && RealAxis == other.RealAxis &&
                    PrimaryTrigger == other.PrimaryTrigger && SecondaryTrigger == other.SecondaryTrigger;
         }
 
@@ -85,8 +82,7 @@ namespace QuateDex.Base.BoardSetup
 
         public override int GetHashCode()
         {
-            // Mode is left out here as well, keeping the hash consistent with Equals.
-            return Convert.ToInt32(IsEnabled) ^ RealAxis.GetHashCode() ^ PrimaryTrigger.GetHashCode() ^
+            return Convert.ToInt32(IsEnabled) ^ Mode.GetHashCode() ^ RealAxis.GetHashCode() ^ PrimaryTrigger.GetHashCode() ^
                    SecondaryTrigger.GetHashCode();
         }
 

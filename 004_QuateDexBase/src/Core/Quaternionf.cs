@@ -72,7 +72,7 @@ namespace QuateDex.Base.Core
         /// </summary>
         public void Decompose(Vector3f direction, out Quaternionf swing, out Quaternionf twist)
         {
-            var projection = new Vector3f(X, Y, Z).Project(direction);
+            var projection = direction.Project(new Vector3f(X, Y, Z));
             // The twist's axis is turned along direction, so its angle has the sign of the turn.
             twist = projection.Dot(direction) < 0
                 ? new Quaternionf(-projection.X, -projection.Y, -projection.Z, -W)

@@ -58,11 +58,11 @@ namespace QuateDex.Base.Core
         }
 
         /// <summary>
-        /// Projection of this vector onto the line of the given axis.
+        /// Projection of the given vector onto the line of this one.
         /// </summary>
-        public Vector3f Project(Vector3f axis)
+        public Vector3f Project(Vector3f vector)
         {
-            return axis * (Dot(this, axis) / Dot(axis, axis));
+            return this * (Dot(vector, this) / Dot(this, this));
         }
 
         public static Vector3f operator *(Vector3f v, float factor)

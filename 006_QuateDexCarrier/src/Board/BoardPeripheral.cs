@@ -414,6 +414,7 @@ namespace QuateDex.Carrier.Board
         {
             var subscribedDataChar = boardService.GetKnownCharacteristic(BoardCharacteristicUuids.SubscribedData);
             await subscribedDataChar.EnableNotificationsAsync(false);
+            subscribedDataChar.ValueChanged -= SubscriptionCharacteristic_ValueChanged;
             subscribedDataChar.ValueChanged += SubscriptionCharacteristic_ValueChanged;
 
             logger.Info($"Subscribed to stream notifications {subscribedDataChar.Uuid}");
@@ -478,6 +479,7 @@ namespace QuateDex.Carrier.Board
                 if (propertyChangeCharacteristic.Properties.HasFlag(CharacteristicProperties.Indicate))
                 {
                     await propertyChangeCharacteristic.EnableNotificationsAsync(false);
+                    propertyChangeCharacteristic.ValueChanged -= PropertyChangeCharacteristic_ValueChanged;
                     propertyChangeCharacteristic.ValueChanged += PropertyChangeCharacteristic_ValueChanged;
                 }
 

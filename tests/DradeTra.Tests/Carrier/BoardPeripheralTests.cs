@@ -209,5 +209,27 @@ namespace DradeTra.Tests.Carrier
             Assert.All(changes, x => Assert.False(((PeripheralPropertyChangedEventArgs)x).WasRead));
             Assert.Contains(device.Requests, x => x.Name == 12);
         }
+
+        [Fact]
+        public async Task Reconnect_DeliversEachSampleAndNoticeOnce()
+        {
+            var (device, board) = await StartBoardAsync();
+            device.Disconnect();
+            await SuiteFixture.Until(() => board.Status == PeripheralStatus.Connecting);
+            device.Connect(new ConnectionConfig());
+            await SuiteFixture.Until(() => board.Status == PeripheralStatus.Connected);
+            var samples = 0;
+            var notices = new List<string>();
+            board.StreamReceived += (sender, e) => samples++;
+            board.PropertyChanged += (sender, e) => notices.Add(e.PropertyName);
+
+            device.PushSample(BoardStreamType.Pressure, 101.3f);
+            device.RaisePropertyChange(false, false, true);
+
+            await SuiteFixture.Until(() => samples > 0 && notices.Count > 0);
+            await Task.Delay(300);
+            Assert.Equal(1, samples);
+            Assert.Equal(new[] { "Temperature" }, notices);
+        }
     }
 }

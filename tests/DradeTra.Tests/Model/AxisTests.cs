@@ -38,9 +38,8 @@ namespace DradeTra.Tests.Model
             var wall = Board(PlateOrientation.RalbeRelWall).GetAccelAxes();
 
             Assert.Equal(new[] { "Up/Down", "Left/Right", "Forward/Backward" }, ceil.Select(a => a.Title));
-            Assert.Equal((new Vector3f(0, 1, 0), new Vector3f(1, 1, 0)), (ceil[0].RealAxis, wall[0].RealAxis));
-            Assert.Equal(0.70711f, ceil[0].ProjectValue(new Vector3f(1, -1, 0)), 4);
-            Assert.Equal(1f, wall[0].ProjectValue(new Vector3f(0, 3, 0)), 5);
+            Assert.Equal((new Vector3f(0, 1, 0), new Vector3f(1, 0, 0)), (ceil[0].RealAxis, wall[0].RealAxis));
+            Assert.Equal(2.5f, ceil[0].ProjectValue(new Vector3f(0.4f, -2.5f, 0.3f)), 5);
         }
 
         [Fact]

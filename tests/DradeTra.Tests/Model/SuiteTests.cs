@@ -156,6 +156,7 @@ namespace DradeTra.Tests.Model
         [InlineData("Joystick", "JoystickMotionLink")]
         [InlineData("Finger", "SensorDescriptor", "SensorTrigger")]
         [InlineData("InputAxis", "InputAxisInfo", "TurnTrigger")]
+        [InlineData("InputAxisMode", "InputAxisInfo")]
         [InlineData("Accel", "AccelAxisInfo", "AccelTrigger")]
         [InlineData("Barometer", "BarometerTrigger")]
         [InlineData("Emulation", "EmulationModes")]
@@ -205,6 +206,7 @@ namespace DradeTra.Tests.Model
                 case "Joystick": joystick[5].Factor += 1; board.JoystickSetup = new JoystickSetup { AxisMotionLinks = joystick }; break;
                 case "Finger": fingers[9].PrimaryTrigger = trigger; board.FingerSetup = new FingerSetup { Sensors = fingers }; break;
                 case "InputAxis": inputs[2].SecondaryTrigger = trigger; board.InputAxisSetup = new InputAxisSetup { TriggerLinks = inputs }; break;
+                case "InputAxisMode": inputs[0].Mode = inputs[0].Mode == AxisMode.Twist ? AxisMode.Projection : AxisMode.Twist; board.InputAxisSetup = new InputAxisSetup { TriggerLinks = inputs }; break;
                 case "Accel": accels[5].PrimaryTrigger = trigger; board.AccelSetup = new AccelSetup { TriggerLinks = accels }; break;
                 case "Barometer": baro[5] = trigger; board.BarometerSetup = new BarometerSetup { Triggers = baro }; break;
                 case "Emulation": modes.Barometer = !modes.Barometer; board.EmulationModes = modes; break;

@@ -23,6 +23,17 @@ namespace DradeTra.Tests.VM
         }
 
         [Fact]
+        public void KeyTrigger_starts_on_the_joystick_target_it_selects()
+        {
+            var model = new KeyTriggerModel<string>(Images.Instance);
+
+            Assert.Equal(new[] { true, false, false, false, false }, model.TargetsButtons.Select(x => x.IsSelected));
+            Assert.Equal(KeyTarget.Joystick, model.Trigger.Target);
+            Assert.Equal("IconJoystick:0,0,0,255", model.TargetIcon);
+            Assert.Same(EnclosureFactory.GamepadButtons, model.TargetEnclosuresSource);
+        }
+
+        [Fact]
         public void KeyTrigger_targets_keys_limits_and_delay_follow_the_trigger()
         {
             var (model, changes) = Trigger(KeyTarget.Mouse);

@@ -82,12 +82,11 @@ namespace DradeTra.Tests.VM
                 model.Commit();
                 Assert.True(board.AccelSetup.Equals(model.Setup));
 
-                var sample = new Vector3f(0, 0.8f, 0.6f);
+                // Left/Right is X on a ceiling plate and Y on a wall plate: 2.5 along it either way.
                 UiThread.RaiseStream(board, new BoardFloatVectorEventArgs(BoardStreamType.CalibratedMagnetism, new Vector3f(1, 0, 0)));
-                UiThread.RaiseStream(board, new BoardFloatVectorEventArgs(BoardStreamType.LinearAcceleration, sample));
-                var expected = model.Axes[1].ProjectValue(sample) * 1000;
-                Assert.Equal(expected, Ui.Run(() => model.LiveValue), 3);
-                Assert.Equal(expected / 5000, model.LiveNormalizedValue, 6);
+                UiThread.RaiseStream(board, new BoardFloatVectorEventArgs(BoardStreamType.LinearAcceleration, new Vector3f(2.5f, 2.5f, 0.3f)));
+                Assert.Equal(2500f, Ui.Run(() => model.LiveValue), 2);
+                Assert.Equal(0.5, model.LiveNormalizedValue, 5);
             }
             finally
             {
