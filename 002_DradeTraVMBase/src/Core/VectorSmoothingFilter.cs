@@ -18,11 +18,7 @@ namespace DradeTra.VM.Core
 
         public void Update(Vector3f sample)
         {
-            var value = Value;
-            Value = new Vector3f(
-                value.X * factor + sample.X * (1 - factor),
-                value.Y * factor + sample.Y * (1 - factor),
-                value.Z * factor + sample.Z * (1 - factor));
+            Value = Value * factor + sample * (1 - factor);
         }
     }
 }

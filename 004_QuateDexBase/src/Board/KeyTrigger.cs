@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using QuateDex.Base.Core;
 
 namespace QuateDex.Base.Board
 {
@@ -75,12 +76,7 @@ namespace QuateDex.Base.Board
 
         public override int GetHashCode()
         {
-            var hash = HashCode.Combine(IsEnabled, Target, Limit, MinValue, MaxValue, RepeatDelay);
-            foreach (var key in Keys ?? new short[0])
-            {
-                hash = HashCode.Combine(hash, key);
-            }
-            return hash;
+            return HashCode.Combine(IsEnabled, Target, Limit, MinValue, MaxValue, RepeatDelay, (Keys ?? new short[0]).GetSequenceHashCode());
         }
 
         public static bool operator ==(KeyTrigger lhs, KeyTrigger rhs)
