@@ -506,8 +506,10 @@ namespace DradeTra.VM.Base
                     case "Peripheral":
                         {
                             // Battery and temperature text read "Not conn." when no peripheral is
-                            // linked, so the battery line is refreshed here.
+                            // linked, so both lines and the peripheral's title are refreshed here.
                             UpdateBatteryIfNeeded();
+                            UpdateTemperatureIfNeeded();
+                            NotifyPropertyChanged("PeripheralTitle");
                             UpdateLinkedPeripheralIfNeeded();
                             break;
                         }

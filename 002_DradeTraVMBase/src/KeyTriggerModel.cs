@@ -369,6 +369,7 @@ namespace DradeTra.VM.Base
             NotifyPropertyChanged(nameof(MaxValue));
             NotifyPropertyChanged(nameof(IsEnabled));
             NotifyPropertyChanged(nameof(FireLimit));
+            NotifyPropertyChanged(nameof(RepeatDelay));
         }
 
         private static ImageName GetIconName(KeyTarget target)

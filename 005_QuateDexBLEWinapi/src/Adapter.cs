@@ -70,6 +70,8 @@ namespace QuateDex.BLE.Winapi
                 return;
             }
             disposed = true;
+            // Stops the polling, so no tick runs or raises events after this.
+            scanTimer.Dispose();
         }
 
         /// <summary>

@@ -52,6 +52,8 @@ namespace QuateDex.BLE.Winapi
                 if (impl.IsNotifiable) properties |= CharacteristicProperties.Notify;
                 if (impl.IsReadable) properties |= CharacteristicProperties.Read;
                 if (impl.IsWritableWithoutResponse) properties |= CharacteristicProperties.WriteNoResponse;
+                if (impl.IsWritable) properties |= CharacteristicProperties.Write;
+                if (impl.IsSignedWritable) properties |= CharacteristicProperties.AuthenticatedSignedWrites;
                 return properties;
             }
         }
@@ -183,8 +185,10 @@ namespace QuateDex.BLE.Winapi
                 DataSize = (uint)value.Length
             };
 
-            // Header plus payload. Example: with DataOffset 4, a 3-byte value allocates 7 bytes.
-            IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(offset + value.Length);
+            // Header plus payload, and never less than the whole struct that StructureToPtr writes.
+            // Example: with DataOffset 4, a 5-byte value allocates 9 bytes, and an empty one 8.
+            IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(
+                Math.Max(offset + value.Length, System.Runtime.InteropServices.Marshal.SizeOf(structure)));
             System.Runtime.InteropServices.Marshal.StructureToPtr(structure, ptr, false);
 
             // Copied after StructureToPtr, so the struct's single Data byte is overwritten by

@@ -43,9 +43,9 @@ namespace DradeTra.Model.Core
             while ((row = reader.ReadLine()) != null)
             {
                 var splitIndex = row.IndexOf('=');
-                // Rejects lines without '=', with an empty key, or with an empty value; the first
+                // Rejects lines without '=' or with an empty key; an empty value is kept. The first
                 // '=' splits, so escaping keeps literal '=' out of keys.
-                if (splitIndex <= 0 || splitIndex >= row.Length - 1)
+                if (splitIndex <= 0)
                     throw new FormatException("Expected '=' separated lines, received " + row);
 
                 var key = row.Substring(0, splitIndex);

@@ -198,9 +198,11 @@ namespace DradeTra.Model.Entities
 
         public IWiredBootloader GetBootloader(IPeripheralBase peripheral)
         {
+            // The one with the serial number of the given wired peripheral, which may be that bootloader.
             foreach (var loader in bootloaderCentral.Peripherals)
             {
-                return loader as IWiredBootloader;
+                if (loader is IWiredBootloader bootloader && peripheral is IWiredPeripheral wired && bootloader.SerialNumber == wired.SerialNumber)
+                    return bootloader;
             }
             return null;
         }

@@ -72,28 +72,30 @@ namespace DradeTra.Model.SensorDetectors
         /// <inheritdoc/>
         public async void Start()
         {
+            var requested = false;
             try
             {
                 Status = SensorDetectorStatus.Progress;
                 Progress = 0;
 
+                requested = true;
                 await Board.RequestStreamAsync(BoardStreamType.LinearAcceleration);
                 Board.Peripheral.StreamReceived += OnBoardStream;
 
                 await Task.Run(() =>
                 {
-                    int startTime = (int)(DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond);
-                    int endTime = startTime + measureTime;
-                    int currentTime = startTime;
+                    long startTime = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+                    long endTime = startTime + measureTime;
+                    long currentTime = startTime;
 
                     while (currentTime < endTime && !IsCanceled)
                     {
                         // Capped at the remaining time so the last wait ends on time: with 30 ms
                         // left it waits 30 ms, not 64.
-                        Task.Delay(Math.Min(endTime - currentTime, tickTime))
+                        Task.Delay((int)Math.Min(endTime - currentTime, tickTime))
                             .Wait();
 
-                        currentTime = (int)(DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond);
+                        currentTime = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 
                         runContext.Post(obj =>
                         {
@@ -121,11 +123,21 @@ namespace DradeTra.Model.SensorDetectors
                 // measuring window.
                 Board.Peripheral.StreamReceived -= OnBoardStream;
 
+                requested = false;
                 await Board.ReleaseStreamAsync(BoardStreamType.LinearAcceleration);
             }
             catch (Exception e)
             {
                 logger.Error("Exception while calibration " + e.Message);
+                // A failed run ends as canceled and gives back the stream it asked for.
+                if (Status == SensorDetectorStatus.Progress)
+                    Status = SensorDetectorStatus.Canceled;
+                if (requested)
+                {
+                    if (Board.Peripheral != null)
+                        Board.Peripheral.StreamReceived -= OnBoardStream;
+                    _ = Board.ReleaseStreamAsync(BoardStreamType.LinearAcceleration);
+                }
             }
         }
 

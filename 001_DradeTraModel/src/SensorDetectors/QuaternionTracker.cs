@@ -91,6 +91,7 @@ namespace DradeTra.Model.SensorDetectors
         /// <inheritdoc/>
         public async void Start()
         {
+            var requested = false;
             try
             {
                 Status = SensorDetectorStatus.Progress;
@@ -104,6 +105,7 @@ namespace DradeTra.Model.SensorDetectors
                 NotifyPropertyChanged("Status");
                 NotifyPropertyChanged("Progress");
 
+                requested = true;
                 await Board.RequestStreamAsync(BoardStreamType.TaredQuaternion);
                 Board.Peripheral.StreamReceived += OnBoardStream;
 
@@ -149,11 +151,24 @@ namespace DradeTra.Model.SensorDetectors
 
                 Board.Peripheral.StreamReceived -= OnBoardStream;
 
+                requested = false;
                 await Board.ReleaseStreamAsync(BoardStreamType.TaredQuaternion);
             }
             catch (Exception e)
             {
                 logger.Error("Exception while calibration " + e.Message);
+                // A failed run ends as canceled and gives back the stream it asked for.
+                if (Status == SensorDetectorStatus.Progress)
+                {
+                    Status = SensorDetectorStatus.Canceled;
+                    NotifyPropertyChanged("Status");
+                }
+                if (requested)
+                {
+                    if (Board.Peripheral != null)
+                        Board.Peripheral.StreamReceived -= OnBoardStream;
+                    _ = Board.ReleaseStreamAsync(BoardStreamType.TaredQuaternion);
+                }
             }
         }
 

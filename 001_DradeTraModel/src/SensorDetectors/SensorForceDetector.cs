@@ -85,6 +85,7 @@ namespace DradeTra.Model.SensorDetectors
         /// <inheritdoc/>
         public async void Start()
         {
+            var requested = false;
             try
             {
                 // The Status setter raises its own notification, but Progress has none, so it is
@@ -93,6 +94,7 @@ namespace DradeTra.Model.SensorDetectors
                 Progress = 0d;
                 NotifyPropertyChanged("Progress");
 
+                requested = true;
                 await Board.RequestStreamAsync(BoardStreamType.SensorsState);
                 Board.Peripheral.StreamReceived += OnBoardStream;
 
@@ -135,11 +137,21 @@ namespace DradeTra.Model.SensorDetectors
 
                 Board.Peripheral.StreamReceived -= OnBoardStream;
 
+                requested = false;
                 await Board.ReleaseStreamAsync(BoardStreamType.SensorsState);
             }
             catch (Exception e)
             {
                 logger.Error("Exception while calibration " + e.Message);
+                // A failed run ends as canceled and gives back the stream it asked for.
+                if (Status == SensorDetectorStatus.Progress)
+                    Status = SensorDetectorStatus.Canceled;
+                if (requested)
+                {
+                    if (Board.Peripheral != null)
+                        Board.Peripheral.StreamReceived -= OnBoardStream;
+                    _ = Board.ReleaseStreamAsync(BoardStreamType.SensorsState);
+                }
             }
         }
 

@@ -33,11 +33,10 @@ namespace DradeTra.Model.Utils
 
         private static String GetAttribute<T>( Assembly assembly, Func<T,String> value ) where T : Attribute
         {
-            // GetCustomAttribute returns null when the attribute is absent, and the selector then
-            // dereferences null.
+            // GetCustomAttribute returns null when the attribute is absent, which gives null.
             T attribute = (T)Attribute.GetCustomAttribute( assembly, typeof( T ) );
 
-            return value( attribute );
+            return attribute == null ? null : value( attribute );
         }
 	}
 }

@@ -27,7 +27,10 @@ namespace QuateDex.Base.BoardSetup
 
         public static short[] ParseShort(string value)
         {
-            // Parsing uses the current culture, and an empty or malformed item throws.
+            // Parsing uses the current culture, and an empty or malformed item throws; the empty
+            // string that an empty array encodes to gives an empty array.
+            if (value.Length == 0)
+                return new short[0];
             return value.Split(';').Select(x => short.Parse(x)).ToArray();
         }
     }

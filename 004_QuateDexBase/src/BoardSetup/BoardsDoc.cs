@@ -43,11 +43,12 @@ namespace QuateDex.Base.BoardSetup {
             var boardsElem = doc.Element("Boards");
 
             // The enumerator advances once per Board element, which keeps the document and the
-            // suite aligned by index.
+            // suite aligned by index; Board elements past the suite's boards are not read.
             var setupsEnumerator = suite.Boards.GetEnumerator();
 
             foreach (var boardElem in boardsElem.Elements("Board")) {
-                setupsEnumerator.MoveNext();
+                if (!setupsEnumerator.MoveNext())
+                    break;
                 var setup = setupsEnumerator.Current;
 
                 // A missing section element reaches the Make method as null and fails there. It is

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using QuateDex.Base.Core;
 
 namespace QuateDex.Base.BoardSetup
@@ -6,9 +8,8 @@ namespace QuateDex.Base.BoardSetup
     {
         public static string Encode(Vector3f value)
         {
-            // Uses the current culture, so a decimal comma in one culture clashes with other
-            // cultures when read back.
-            return $"{value.X};{value.Y};{value.Z}";
+            // Uses the invariant culture, so a file reads back the same on every machine locale.
+            return FormattableString.Invariant($"{value.X};{value.Y};{value.Z}");
         }
 
         public static Vector3f Parse(string value)
@@ -20,7 +21,7 @@ namespace QuateDex.Base.BoardSetup
 
             if (items.Length == 3)
             {
-                return new Vector3f { X = float.Parse(items[0]), Y = float.Parse(items[1]), Z = float.Parse(items[2]) };
+                return new Vector3f { X = float.Parse(items[0], CultureInfo.InvariantCulture), Y = float.Parse(items[1], CultureInfo.InvariantCulture), Z = float.Parse(items[2], CultureInfo.InvariantCulture) };
             }
 
             // Any count other than three items quietly yields the zero vector.

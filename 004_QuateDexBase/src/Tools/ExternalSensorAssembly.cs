@@ -106,8 +106,8 @@ namespace QuateDex.Base.Tools
         public bool Equals(ExternalSensorAssembly other)
         {
             // Compares the pairs whatever order the dictionaries enumerate them in; the tag map
-            // mirrors the index map, so comparing the index maps is enough.
-            return indexesToTags.Count == other.indexesToTags.Count && !indexesToTags.Except(other.indexesToTags).Any();
+            // mirrors the index map, so comparing the index maps is enough. Null is never equal.
+            return other != null && indexesToTags.Count == other.indexesToTags.Count && !indexesToTags.Except(other.indexesToTags).Any();
         }
     }
 }

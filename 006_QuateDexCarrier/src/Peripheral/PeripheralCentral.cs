@@ -39,14 +39,15 @@ namespace QuateDex.Carrier.Peripheral
         }
 
         /// <summary>
-        /// Each newly discovered device gets a fresh one-slot semaphore, replacing any earlier one,
-        /// so checks for the same device run one at a time.
+        /// A device gets a one-slot semaphore when first discovered and keeps it when reported
+        /// again, so checks for the same device run one at a time.
         /// </summary>
         void Central_DevicesDiscovered(IAdapter sender, DevicesEventArgs e)
         {
             e.Devices.ForEach(device =>
             {
-                device.SetCentralSemaphore(new SemaphoreSlim(1));
+                if (device.GetCentralSemaphore() == null)
+                    device.SetCentralSemaphore(new SemaphoreSlim(1));
                 AddPeripheralIfScannedForServices(device);
             });
         }
@@ -116,6 +117,7 @@ namespace QuateDex.Carrier.Peripheral
                 return;
             }
 
+            var released = false;
             try
             {
                 // Reached either when services are not needed or once the device is connected, so
@@ -141,6 +143,7 @@ namespace QuateDex.Carrier.Peripheral
                     peripherals.Add(device2);
                     // Released before raising the event so handlers that touch this device do not
                     // block on the semaphore.
+                    released = true;
                     semaphore.Release();
                     PeripheralsChanged?.Invoke(this, new PeripheralsEventArgs(new IPeripheralBase[] { device2 }, new IPeripheralBase[0]));
                 }
@@ -152,16 +155,20 @@ namespace QuateDex.Carrier.Peripheral
                     {
                         device.SetCentralConnecting(false);
                         device.ConnectionStatusChanged -= Device_ConnectionStatusChanged;
+                        released = true;
                         semaphore.Release();
                         device.Disconnect();
                     }
+                    else
+                        semaphore.Release();
                 }
             }
             catch (Exception ex)
             {
-                // On failure the semaphore is not released here, so later checks for this device
-                // wait until rediscovery replaces it.
+                // On failure the semaphore is released, so a later check for this device runs.
                 logger.Error("Unable to discover services for checking " + ex.Message);
+                if (!released)
+                    semaphore.Release();
             }
         }
 

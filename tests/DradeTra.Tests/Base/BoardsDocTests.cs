@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -41,7 +42,7 @@ namespace DradeTra.Tests.Base
 
         private static Setup MakeSetup(BoardBodyPosition position)
         {
-            var link = new MotionLink { IsEnabled = true, RealAxis = new Vector3f(0, 1, 0), VirtualAxis = 2, Factor = 1.5f, AxisMode = AxisMode.Circular };
+            var link = new MotionLink { IsEnabled = true, RealAxis = new Vector3f(0, 0.5f, 0), VirtualAxis = 2, Factor = 1.5f, AxisMode = AxisMode.Circular };
             var userInfo = position.PreferredUserInfo();
             userInfo.Orientation = PlateOrientation.RalbeRelWall;
             userInfo.SensorAssembly.Pair(0, 9);
@@ -98,7 +99,19 @@ namespace DradeTra.Tests.Base
             var saved = new Suite { Boards = new[] { MakeSetup(BoardBodyPosition.RightGlove), MakeSetup(BoardBodyPosition.LeftGlove) } };
             var loaded = new Suite { Boards = new[] { new Setup(), new Setup() } };
 
-            Load(loaded, Save(saved));
+            // Saved where the decimal separator is a comma, loaded where it is a dot.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US") { NumberFormat = { NumberDecimalSeparator = "," } };
+            XDocument doc;
+            try
+            {
+                doc = Save(saved);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Load(loaded, doc);
 
             Assert.Equal(1, saved.Synchronized);
             AssertSame(saved.Boards.First(), loaded.Boards.First());

@@ -73,6 +73,7 @@ namespace DradeTra.Tests.Base
             Assert.Null(assembly.TryFindSensor(0));
             Assert.Null(assembly.TryFindIndex(ExternalSensor.PinkyBending.Tag));
             Assert.Equal(7, assembly.Indexes.Count());
+            Assert.False(assembly.Equals(null));
         }
 
         [Theory]

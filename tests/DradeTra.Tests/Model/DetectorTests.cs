@@ -8,6 +8,7 @@ using DradeTra.Model.SensorDetectors;
 using QuateDex.Base.Board;
 using QuateDex.Base.Core;
 using QuateDex.Base.Peripheral;
+using QuateDex.Base.Tools;
 using Xunit;
 
 namespace DradeTra.Tests.Model
@@ -91,6 +92,21 @@ namespace DradeTra.Tests.Model
 
             await Released(board);
             Assert.All(new[] { accel.Status, motion.Status, force.Status }, s => Assert.Equal(SensorDetectorStatus.Canceled, s));
+        }
+
+        [Fact]
+        public void Detectors_that_fail_to_start_end_canceled_and_give_their_streams_back()
+        {
+            // A slot with no board: the stream request is kept, then the run fails.
+            var board = new BoardItem(BoardBodyPosition.LeftSensor);
+            var (accel, motion, force) = Make(board, 3000);
+
+            accel.Start();
+            motion.Start();
+            force.Start();
+
+            Assert.All(new[] { accel.Status, motion.Status, force.Status }, s => Assert.Equal(SensorDetectorStatus.Canceled, s));
+            Assert.False(board.HasStream(BoardStreamType.LinearAcceleration) || board.HasStream(BoardStreamType.TaredQuaternion) || board.HasStream(BoardStreamType.SensorsState));
         }
     }
 }

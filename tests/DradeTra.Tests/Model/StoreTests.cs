@@ -22,6 +22,7 @@ namespace DradeTra.Tests.Model
             Assert.Null(store.ReadValue("a"));
             store.WriteValue("x=1\ny %", "key=with\nbreak");
             store.WriteValue("plain", "a");
+            store.WriteValue("", "empty");
             store.WriteValue("gone", "b");
             store.WriteValue(null, "b");
             Assert.Null(new StreamKeyValueBarrel(path).ReadValue("a"));
@@ -32,7 +33,8 @@ namespace DradeTra.Tests.Model
             Assert.Equal("x=1\ny %", reopened.ReadValue("key=with\nbreak"));
             Assert.Equal("plain", reopened.ReadValue("a"));
             Assert.Null(reopened.ReadValue("b"));
-            Assert.Equal(2, File.ReadAllLines(path).Length);
+            Assert.Equal("", reopened.ReadValue("empty"));
+            Assert.Equal(3, File.ReadAllLines(path).Length);
         }
 
         [Fact]

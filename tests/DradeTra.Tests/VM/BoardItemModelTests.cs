@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DradeTra.Model.Entities;
+using DradeTra.Model.Utils;
 using DradeTra.Tests.Model;
 using DradeTra.VM.Base;
 using QuateDex.Base.Board;
@@ -51,6 +52,8 @@ namespace DradeTra.Tests.VM
             var name = typeof(MainMenuModel<>).Assembly.GetName();
             Assert.Equal(name.Name, menu.ProductName);
             Assert.Equal(name.Version.ToString(), menu.ProductVersion);
+            // The product details come from attributes an assembly may lack; a missing one gives null.
+            Assert.Null(typeof(MainMenuModel<>).Assembly.GetTrademarkString());
         }
 
         [Fact]

@@ -56,6 +56,12 @@ namespace DradeTra.Tests.VM
             model.RepeatDelay = 0.5;
             Assert.Equal((3, 0.5), (model.Trigger.Limit, model.Trigger.RepeatDelay));
             Assert.Equal(1 + 1 + 6 + 1 + 2, changes());
+
+            // A new trigger object re-announces the values derived from it.
+            var announced = new System.Collections.Generic.List<string>();
+            model.PropertyChanged += (s, e) => announced.Add(e.PropertyName);
+            model.Trigger = new KeyTrigger { Target = KeyTarget.Mouse, Keys = new short[KeyTrigger.KeysCount], RepeatDelay = 2 };
+            Assert.Contains(nameof(model.RepeatDelay), announced);
         }
 
         [Fact]

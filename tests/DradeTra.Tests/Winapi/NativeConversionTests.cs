@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
+using QuateDex.BLE;
 using QuateDex.BLE.Winapi;
 using Xunit;
 
@@ -45,6 +46,15 @@ namespace DradeTra.Tests.Winapi
         public void GetWin32HR_MatchesNativeResults(int error, int expected)
         {
             Assert.Equal(expected, HR.GetWin32HR(unchecked((uint)error)));
+        }
+
+        [Fact]
+        public void Characteristic_properties_follow_the_native_flags()
+        {
+            var impl = new BTH_LE_GATT_CHARACTERISTIC { IsReadable = true, IsWritable = true, IsSignedWritable = true };
+
+            Assert.Equal(CharacteristicProperties.Read | CharacteristicProperties.Write | CharacteristicProperties.AuthenticatedSignedWrites,
+                new Characteristic(impl, null).Properties);
         }
 
         [Fact]

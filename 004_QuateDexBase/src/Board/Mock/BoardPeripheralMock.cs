@@ -288,6 +288,7 @@ namespace QuateDex.Base.Board.Mock
 
         public void Dispose()
         {
+            StopStreaming();
         }
 
         public FirmwareVersion FirmwareVersion { get; }
