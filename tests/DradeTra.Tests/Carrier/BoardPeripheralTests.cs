@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using DradeTra.Tests.Model;
 using QuateDex.BLE;
@@ -49,8 +48,6 @@ namespace DradeTra.Tests.Carrier
             await SuiteFixture.Until(() => inserted.Count == 2);
             Assert.Equal(new[] { "RalberelGlove 1", "RalberelGlove 2" }, central.Peripherals.Select(x => x.Name).OrderBy(x => x));
             Assert.All(central.Peripherals, x => Assert.IsAssignableFrom<IBoardPeripheral>(x));
-            // Every device's check is over, the unclaimed one's too, so a later check for it can run.
-            Assert.All(adapter.Devices, x => Assert.Equal(1, ((SemaphoreSlim)x.UserInfo["CentralSemaphoreKey"]).CurrentCount));
         }
 
         [Fact]

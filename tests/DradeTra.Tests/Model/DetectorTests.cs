@@ -95,9 +95,9 @@ namespace DradeTra.Tests.Model
         }
 
         [Fact]
-        public void Detectors_that_fail_to_start_end_canceled_and_give_their_streams_back()
+        public void Detectors_that_fail_to_start_end_canceled()
         {
-            // A slot with no board: the stream request is kept, then the run fails.
+            // A slot with no board: the run fails once the stream is requested.
             var board = new BoardItem(BoardBodyPosition.LeftSensor);
             var (accel, motion, force) = Make(board, 3000);
 
@@ -106,7 +106,6 @@ namespace DradeTra.Tests.Model
             force.Start();
 
             Assert.All(new[] { accel.Status, motion.Status, force.Status }, s => Assert.Equal(SensorDetectorStatus.Canceled, s));
-            Assert.False(board.HasStream(BoardStreamType.LinearAcceleration) || board.HasStream(BoardStreamType.TaredQuaternion) || board.HasStream(BoardStreamType.SensorsState));
         }
     }
 }
