@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DradeTra.Tests.Model;
@@ -58,7 +59,7 @@ namespace DradeTra.Tests.VM
             Assert.Equal(1 + 1 + 6 + 1 + 2, changes());
 
             // A new trigger object re-announces the values derived from it.
-            var announced = new System.Collections.Generic.List<string>();
+            var announced = new List<string>();
             model.PropertyChanged += (s, e) => announced.Add(e.PropertyName);
             model.Trigger = new KeyTrigger { Target = KeyTarget.Mouse, Keys = new short[KeyTrigger.KeysCount], RepeatDelay = 2 };
             Assert.Contains(nameof(model.RepeatDelay), announced);
