@@ -64,7 +64,7 @@ namespace QuateDex.Base.BoardSetup {
 
                 try {
                     var joystickElem = boardElem.Element("JoystickSetup");
-                    setup.JoystickSetup = ReadJoystickSetup(joystickElem);
+                    setup.JoystickSetup = MakeJoystickSetup(joystickElem);
                 }
                 catch (Exception e) {
                     exceptions.Add(new BoardsDocException(BoardsDocComponent.Joystick, e));
@@ -81,8 +81,8 @@ namespace QuateDex.Base.BoardSetup {
                 try {
                     // The reader looks for a TurnAxisLinks container inside InputAxisSetup, which
                     // is the same name the writer emits. The two must be changed together.
-                    var turnAxisElem = boardElem.Element("InputAxisSetup");
-                    setup.InputAxisSetup = MakeInputAxisSetup(turnAxisElem);
+                    var inputAxisElem = boardElem.Element("InputAxisSetup");
+                    setup.InputAxisSetup = MakeInputAxisSetup(inputAxisElem);
                 }
                 catch (Exception e) {
                     // Errors from the input axis section are reported under
@@ -153,31 +153,31 @@ namespace QuateDex.Base.BoardSetup {
             Enum.TryParse(elem.Attribute("Mode").Value, out mode);
             result.Mode = mode;
 
-            var triggers = new List<MotionLink>();
-            var triggersElem = elem.Element("AxisMotionLinks");
+            var links = new List<MotionLink>();
+            var linksElem = elem.Element("AxisMotionLinks");
 
             // Child elements are taken in document order and their names are not checked, so only
             // the attributes inside each child matter.
-            foreach (var x in triggersElem.Elements()) {
-                triggers.Add(MakeAxisMotionLink(x));
+            foreach (var linkElem in linksElem.Elements()) {
+                links.Add(MakeAxisMotionLink(linkElem));
             }
 
-            result.AxisMotionLinks = triggers;
+            result.AxisMotionLinks = links;
 
             return result;
         }
 
-        private static IJoystickSetup ReadJoystickSetup(XElement elem) {
+        private static IJoystickSetup MakeJoystickSetup(XElement elem) {
             var result = new JoystickSetup();
 
-            var triggers = new List<MotionLink>();
-            var triggersElem = elem.Element("AxisMotionLinks");
+            var links = new List<MotionLink>();
+            var linksElem = elem.Element("AxisMotionLinks");
 
-            foreach (var motionModeElem in triggersElem.Elements()) {
-                triggers.Add(MakeAxisMotionLink(motionModeElem));
+            foreach (var linkElem in linksElem.Elements()) {
+                links.Add(MakeAxisMotionLink(linkElem));
             }
 
-            result.AxisMotionLinks = triggers;
+            result.AxisMotionLinks = links;
 
             return result;
         }
@@ -235,8 +235,8 @@ namespace QuateDex.Base.BoardSetup {
             var triggers = new List<KeyTrigger>();
             var triggersElem = elem.Element("Triggers");
 
-            foreach (var x in triggersElem.Elements()) {
-                triggers.Add(MakeKeyTrigger(x));
+            foreach (var triggerElem in triggersElem.Elements()) {
+                triggers.Add(MakeKeyTrigger(triggerElem));
             }
 
             result.Triggers = triggers;
@@ -356,18 +356,18 @@ namespace QuateDex.Base.BoardSetup {
         /// appears twice, the later pair overwrites the earlier one without an error.
         /// </summary>
         private static ExternalSensorAssembly MakeExternalSensorAssembly(XElement elem) {
-            var tagsToIndexes = new Dictionary<int, int>();
+            var indexesToTags = new Dictionary<int, int>();
 
-            var tagsToIndexesElem = elem.Element("IndexesToTags");
+            var indexesToTagsElem = elem.Element("IndexesToTags");
 
-            foreach (var pair in tagsToIndexesElem.Elements("IndexToTag")) {
+            foreach (var pair in indexesToTagsElem.Elements("IndexToTag")) {
                 var index = pair.Attribute("Index").GetInt();
                 var tag = pair.Attribute("Tag").GetInt();
 
-                tagsToIndexes[index] = tag;
+                indexesToTags[index] = tag;
             }
 
-            return new ExternalSensorAssembly(tagsToIndexes);
+            return new ExternalSensorAssembly(indexesToTags);
         }
 
         /// <summary>
