@@ -42,24 +42,24 @@ namespace QuateDex.Base.Tools
             var position = (BoardBodyPosition)buffer[i++];
             var orientation = (PlateOrientation)buffer[i++];
 
-            var dict = new Dictionary<int, int>();
+            var indexesToTags = new Dictionary<int, int>();
             for (int j = 0; j < BoardDescriptor.SensorsCount; j++)
             {
                 // The first byte of each pair is the slot index and becomes the dictionary key;
                 // the second is the sensor tag. A repeated index keeps the later pair.
-                var tag = (int)buffer[i++];
-                var value = (byte)buffer[i++];
+                var index = (int)buffer[i++];
+                var tag = buffer[i++];
 
                 // 255 marks an empty slot, which is left unmapped. A repeated tag makes the
                 // assembly constructor throw ArgumentException.
-                if (value != 255)
+                if (tag != 255)
                 {
-                    dict[tag] = value;
+                    indexesToTags[index] = tag;
                 }
 
             }
 
-            var sensorAssembly = new ExternalSensorAssembly(dict);
+            var sensorAssembly = new ExternalSensorAssembly(indexesToTags);
 
             // Bytes after the trailer are not inspected.
             if (buffer[i++] != trailer)
@@ -82,15 +82,15 @@ namespace QuateDex.Base.Tools
         {
             try
             {
-                var r = this.Decode(buffer);
-                if (r.Position != position)
+                var userInfo = this.Decode(buffer);
+                if (userInfo.Position != position)
                 {
                     isResetted = true;
                     return position.PreferredUserInfo();
                 }
 
                 isResetted = false;
-                return r;
+                return userInfo;
             }
             catch
             {
