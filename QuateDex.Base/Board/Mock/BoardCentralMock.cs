@@ -16,9 +16,9 @@ namespace QuateDex.Base.Board.Mock
 
         private void AddPeripherals(int count)
         {
-            // Local array shadows the field; it collects just this batch so PeripheralsChanged
-            // reports only the newly added devices, with an empty removed list.
-            var peripherals = new IPeripheralBase[count];
+            // Collects just this batch, so PeripheralsChanged reports only the newly added
+            // devices, with an empty removed list.
+            var inserted = new IPeripheralBase[count];
             for (int i = 0; i < count; i++)
             {
                 var position = BoardBodyPosition.LeftGlove;
@@ -40,9 +40,9 @@ namespace QuateDex.Base.Board.Mock
                 peripheral.UserInfo.WriteAsync(coder.Encode(userInfo));
 
                 this.peripherals.Add(peripheral);
-                peripherals[i] = peripheral;
+                inserted[i] = peripheral;
             }
-            var e = new PeripheralsEventArgs(peripherals, new IPeripheralBase[0]);
+            var e = new PeripheralsEventArgs(inserted, new IPeripheralBase[0]);
             PeripheralsChanged?.Invoke(this, e);
         }
 
