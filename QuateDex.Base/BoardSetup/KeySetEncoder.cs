@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using QuateDex.Base.Board;
 
 namespace QuateDex.Base.BoardSetup
 {
@@ -34,7 +35,7 @@ namespace QuateDex.Base.BoardSetup
         public static short[] Parse(string value)
         {
             // Always six slots; missing items stay zero and items past six are dropped.
-            var result = new short[6];
+            var result = new short[KeyTrigger.KeysCount];
             char[] delimiterChars = { ' ', ')', '(', '\r', '\t', '\n' };
             // Strips spaces, brackets and line breaks before splitting on ";".
             string[] items = StringManipulator.Replace(value, delimiterChars, "").Split(';');
