@@ -18,21 +18,21 @@ namespace QuateDex.Base.Core
 	    public static bool IsApproximatelyEqual(this float value, float another) { return value.IsEqual(another, float.Epsilon); }
 
 	    /// <summary>
-	    /// Wraps v into [x, y): Reduce(370, 0, 360) = 10 and Reduce(190, -180, 180) = -170. x must
-	    /// differ from y.
+	    /// Wraps value into [min, max): Reduce(370, 0, 360) = 10 and Reduce(190, -180, 180) = -170.
+	    /// min must differ from max.
 	    /// </summary>
-	    public static float Reduce(float v, float x, float y)
+	    public static float Reduce(float value, float min, float max)
 	    {
-	        var a = v - x;
-	        var b = y - x;
-	        return (a - b * (float)Math.Floor(a / b)) + x;
+	        var offset = value - min;
+	        var range = max - min;
+	        return (offset - range * (float)Math.Floor(offset / range)) + min;
 	    }
 
-        public static  double Reduce(double v, double x, double y)
+        public static  double Reduce(double value, double min, double max)
         {
-            var a = v - x;
-            var b = y - x;
-            return (a - b * Math.Floor(a / b)) + x;
+            var offset = value - min;
+            var range = max - min;
+            return (offset - range * Math.Floor(offset / range)) + min;
         }
    }
 }
