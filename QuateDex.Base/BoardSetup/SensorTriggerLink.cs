@@ -13,8 +13,8 @@ namespace QuateDex.Base.BoardSetup
         /// </summary>
         public static string Replace(this string s, char[] separators, string newVal)
         {
-            var temp = s.Split(separators, StringSplitOptions.RemoveEmptyEntries);
-            return string.Join(newVal, temp);
+            var parts = s.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+            return string.Join(newVal, parts);
         }
     }
 
