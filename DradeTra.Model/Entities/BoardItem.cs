@@ -160,28 +160,28 @@ namespace DradeTra.Model.Entities
             bool result = false;
             if (Status is BoardItemStatus.Working)
             {
-                var paredMouseSetup = peripheral.GetMouseSetup();
-                var paredJoystickSetup = peripheral.GetJoystickSetup();
-                var paredFingerSetup = peripheral.GetFingerSetup();
-                var paredTurnSetup = peripheral.GetInputAxisSetup();
-                var paredAccelerationSetup = peripheral.GetAccelSetup();
-                var paredBarometerSetup = peripheral.GetBarometerSetup();
+                var pairedMouseSetup = peripheral.GetMouseSetup();
+                var pairedJoystickSetup = peripheral.GetJoystickSetup();
+                var pairedFingerSetup = peripheral.GetFingerSetup();
+                var pairedTurnSetup = peripheral.GetInputAxisSetup();
+                var pairedAccelerationSetup = peripheral.GetAccelSetup();
+                var pairedBarometerSetup = peripheral.GetBarometerSetup();
 
-                var paredEmulationModes = peripheral.EmulationModes.Value;
-                var paredImuConfig = peripheral.ImuConfig.Value;
+                var pairedEmulationModes = peripheral.EmulationModes.Value;
+                var pairedImuConfig = peripheral.ImuConfig.Value;
                 // User info is compared in its encoded byte form, because the peripheral holds it
                 // as raw bytes.
                 var isSameUserInfo = userInfoCoder.Encode(userInfo).SequenceEqual(peripheral.UserInfo.Value);
                 var isSameAutoSleep = (autoSleepDisabled == peripheral.AutoSleepDisabled.Value);
 
-                result = !mouseSetup.Equals(paredMouseSetup)
-                    || !joystickSetup.Equals(paredJoystickSetup)
-                    || !fingerSetup.Equals(paredFingerSetup)
-                    || !emulationModes.Equals(paredEmulationModes)
-                    || !imuConfig.Equals(paredImuConfig)
-                    || !turnSetup.Equals(paredTurnSetup)
-                    || !accelerationSetup.Equals(paredAccelerationSetup)
-                    || !barometerSetup.Equals(paredBarometerSetup)
+                result = !mouseSetup.Equals(pairedMouseSetup)
+                    || !joystickSetup.Equals(pairedJoystickSetup)
+                    || !fingerSetup.Equals(pairedFingerSetup)
+                    || !emulationModes.Equals(pairedEmulationModes)
+                    || !imuConfig.Equals(pairedImuConfig)
+                    || !turnSetup.Equals(pairedTurnSetup)
+                    || !accelerationSetup.Equals(pairedAccelerationSetup)
+                    || !barometerSetup.Equals(pairedBarometerSetup)
                     || !isSameUserInfo
                     || !isSameAutoSleep
                     ;
