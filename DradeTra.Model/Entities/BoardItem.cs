@@ -23,7 +23,7 @@ namespace DradeTra.Model.Entities
 
         /// <summary>
         /// Container reference identifier
-        /// /// </summary>
+        /// </summary>
         public string ContainerId = "";
 
         /// <summary>
@@ -316,13 +316,13 @@ namespace DradeTra.Model.Entities
                         NotifyPropertyChanged(nameof(BarometerSetup));
                         break;
 
-                    case nameof(DradeTra.Model.Entities.BoardItem.MagnetismUsed):
-                        NotifyPropertyChanged(nameof(DradeTra.Model.Entities.BoardItem.MagnetismUsed));
+                    case nameof(MagnetismUsed):
+                        NotifyPropertyChanged(nameof(MagnetismUsed));
                         break;
 
-                    case nameof(DradeTra.Model.Entities.BoardItem.ImuConfig):
+                    case nameof(ImuConfig):
                         ImuConfig = peripheral.ImuConfig.Value;
-                        NotifyPropertyChanged(nameof(DradeTra.Model.Entities.BoardItem.ImuConfig));
+                        NotifyPropertyChanged(nameof(ImuConfig));
                         break;
 
                     // After the peripheral reports started, a status change notification is what
@@ -332,22 +332,22 @@ namespace DradeTra.Model.Entities
                         break;
 
                     case BoardProperty.BatteryLevel:
-                        NotifyPropertyChanged(nameof(DradeTra.Model.Entities.BoardItem.BatteryLevel));
+                        NotifyPropertyChanged(nameof(BatteryLevel));
                         break;
 
-                    case nameof(DradeTra.Model.Entities.BoardItem.SerialNumber):
-                        NotifyPropertyChanged(nameof(DradeTra.Model.Entities.BoardItem.SerialNumber));
+                    case nameof(SerialNumber):
+                        NotifyPropertyChanged(nameof(SerialNumber));
                         break;
 
-                    case nameof(DradeTra.Model.Entities.BoardItem.FirmwareVersion):
-                        NotifyPropertyChanged(nameof(DradeTra.Model.Entities.BoardItem.FirmwareVersion));
+                    case nameof(FirmwareVersion):
+                        NotifyPropertyChanged(nameof(FirmwareVersion));
                         break;
 
-                    case nameof(DradeTra.Model.Entities.BoardItem.Temperature):
-                        NotifyPropertyChanged(nameof(DradeTra.Model.Entities.BoardItem.Temperature));
+                    case nameof(Temperature):
+                        NotifyPropertyChanged(nameof(Temperature));
                         break;
 
-                    case nameof(DradeTra.Model.Entities.BoardItem.AutoSleepDisabled):
+                    case nameof(AutoSleepDisabled):
                         AutoSleepDisabled = peripheral.AutoSleepDisabled.Value;
                         break;
                 }
@@ -801,8 +801,8 @@ namespace DradeTra.Model.Entities
         /// null, and magnetism use as true.
         /// </summary>
         public int BatteryLevel => Peripheral?.BatteryLevel.Value ?? 0;
-        public string FirmwareVersion => Peripheral?.FirmwareVersion.ToString() ?? null;
-        public string SerialNumber => Peripheral?.SerialNumber.Value ?? null;
+        public string FirmwareVersion => Peripheral?.FirmwareVersion.ToString();
+        public string SerialNumber => Peripheral?.SerialNumber.Value;
         public float Temperature => Peripheral?.Temperature.Value ?? 0;
         public bool MagnetismUsed => peripheral?.MagnetismUsed.Value ?? true;
 
