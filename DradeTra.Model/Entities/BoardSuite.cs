@@ -25,7 +25,7 @@ namespace DradeTra.Model.Entities
 
         private readonly BoardRestorator restorator;
 
-        private static readonly ILogger logger = LogManager.GetCurrentClassLogger("C:\\Users\\developer\\Documents\\dradetra-windows\\Clients\\DradeTra.Model\\Entities\\BoardSuite.cs");
+        private static readonly ILogger logger = LogManager.GetCurrentClassLogger();
         private readonly IPeripheralCentral boardCentral;
 
         private readonly IPeripheralCentral firmwareCentral;
@@ -135,10 +135,10 @@ namespace DradeTra.Model.Entities
         /// </summary>
         public BoardItem PairedBoardOfPeripheral(IBoardPeripheral peripheral)
         {
-            foreach (var x in boards)
+            foreach (var board in boards)
             {
-                if (x.Peripheral == peripheral)
-                    return x;
+                if (board.Peripheral == peripheral)
+                    return board;
             }
             return null;
         }
