@@ -39,7 +39,7 @@ namespace DradeTra.Model.Entities
             /// Equal when the reasons match; against null this compares the reason with null, so a
             /// null reason equals a null other.
             /// </summary>
-            public bool Equals(Disconnected? other)
+            public bool Equals(Disconnected other)
             {
                 return Reason == other?.Reason;
             }
@@ -53,7 +53,7 @@ namespace DradeTra.Model.Entities
                 Progress = progress;
                 Description = "Reading";
             }
-            public bool Equals(Reading? other)
+            public bool Equals(Reading other)
             {
                 if (other == null) return false;
                 // Progress must match almost exactly; any real difference makes the statuses
