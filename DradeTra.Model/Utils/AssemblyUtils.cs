@@ -27,16 +27,15 @@ namespace DradeTra.Model.Utils
         /// </summary>
         public static Version GetVersion( this Assembly assembly )
         {
-            var version = assembly.GetName().Version;
-            return version;
+            return assembly.GetName().Version;
         }
 
-        private static String GetAttribute<T>( Assembly assembly, Func<T,String> value ) where T : Attribute
+        private static String GetAttribute<T>( Assembly assembly, Func<T,String> selector ) where T : Attribute
         {
             // GetCustomAttribute returns null when the attribute is absent, which gives null.
             T attribute = (T)Attribute.GetCustomAttribute( assembly, typeof( T ) );
 
-            return attribute == null ? null : value( attribute );
+            return attribute == null ? null : selector( attribute );
         }
 	}
 }
