@@ -20,7 +20,7 @@ namespace DradeTra.Model.Entities {
             var links = setup.AxisMotionLinks.ToArray();
 
             // Counts against setup.AxisMotionLinks, not the peripheral's list, so the array copied
-            // on line 15 is never overrun.
+            // above is never overrun.
             for (var i = 0; i < setup.AxisMotionLinks.Count; i++) {
                 links[i] = peripheral.MouseMotionLinks[i].Value;
             }
@@ -56,13 +56,11 @@ namespace DradeTra.Model.Entities {
             var sensors = new SensorTriggerLink[BoardDescriptor.SensorsCount];
 
             for (var i = 0; i < BoardDescriptor.SensorsCount; i++) {
-                var trigger = new SensorTriggerLink {
+                sensors[i] = new SensorTriggerLink {
                     Info = peripheral.SensorDescriptors[i].Value,
                     PrimaryTrigger = peripheral.SensorTriggers[i, 0].Value,
                     SecondaryTrigger = peripheral.SensorTriggers[i, 1].Value
                 };
-
-                sensors[i] = trigger;
             }
 
             setup.Sensors = sensors;
