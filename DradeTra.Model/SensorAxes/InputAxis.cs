@@ -132,7 +132,7 @@ namespace DradeTra.Model.SensorAxes
             twist.Decompose(out twistAxis, out twistAngle);
 
             // The angle is wrapped into [-π, π] so that values for the same pose agree.
-            return Arithmetic.Reduce(twistAngle, -(float)System.Math.PI, (float)System.Math.PI);
+            return Arithmetic.Reduce(twistAngle, -(float)Math.PI, (float)Math.PI);
         }
     }
 
