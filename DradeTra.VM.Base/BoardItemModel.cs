@@ -637,44 +637,37 @@ namespace DradeTra.VM.Base
 
         void UpdateExtraSettingsIfNeeded()
         {
-            var value = GetConnectionEnabledFeatureStatus();
-            ExtraSettings.IsEnabled = value;
+            ExtraSettings.IsEnabled = GetConnectionEnabledFeatureStatus();
         }
 
         void UpdateMouseSetupIfNeeded()
         {
-            var value = GetConnectionEnabledFeatureStatus();
-            MouseSetup.IsEnabled = value;
+            MouseSetup.IsEnabled = GetConnectionEnabledFeatureStatus();
         }
 
         void UpdateJoystickSetupIfNeeded()
         {
-            var value = GetConnectionEnabledFeatureStatus();
-            JoystickSetup.IsEnabled = value;
+            JoystickSetup.IsEnabled = GetConnectionEnabledFeatureStatus();
         }
 
         void UpdateFingerSetupIfNeeded()
         {
-            var value = GetConnectionEnabledFeatureStatus();
-            FingersSetup.IsEnabled = value;
+            FingersSetup.IsEnabled = GetConnectionEnabledFeatureStatus();
         }
 
         void UpdateInputAxisSetupIfNeeded()
         {
-            var value = GetConnectionEnabledFeatureStatus();
-            InputAxisSetup.IsEnabled = value;
+            InputAxisSetup.IsEnabled = GetConnectionEnabledFeatureStatus();
         }
 
         void UpdateAccelerationSetupIfNeeded()
         {
-            var value = GetConnectionEnabledFeatureStatus();
-            AccelerationSetup.IsEnabled = value;
+            AccelerationSetup.IsEnabled = GetConnectionEnabledFeatureStatus();
         }
 
         void UpdateBarometerSetupIfNeeded()
         {
-            var value = GetConnectionEnabledFeatureStatus();
-            BarometerSetup.IsEnabled = value;
+            BarometerSetup.IsEnabled = GetConnectionEnabledFeatureStatus();
         }
 
         void UpdateDistressModeIfNeeded()
