@@ -676,7 +676,7 @@ namespace DradeTra.VM.Base
             // highlight color.
             if (Board.MagnetismUsed)
             {
-                var alertButtonIconColor = new Rgba(255, 255, 255, 255);
+                var alertButtonIconColor = Rgba.White;
                 DistressMode.IconColor = alertButtonIconColor;
                 DistressMode.Detail = "Off. Click to activate.";
             }
@@ -705,37 +705,37 @@ namespace DradeTra.VM.Base
 
         void UpdateLinkedPeripheralIfNeeded()
         {
-            var linkDisabledText = "Connect";
-            var unlinkEnabledText = "Disconn.";
+            var linkText = "Connect";
+            var unlinkText = "Disconn.";
 
-            var linkButtonIcon = new Rgba(0, 0, 255, 255);
-            var unlickButtonIcon = new Rgba(255, 0, 0, 255);
-            var disabledColor = new Rgba(100, 100, 100, 255);
+            var linkButtonIconColor = new Rgba(0, 0, 255, 255);
+            var unlinkButtonIconColor = RgbaExtensions.DestructiveColor;
+            var disabledColor = RgbaExtensions.NeutralColor;
             // Only board peripherals can be paired; any other selection shows a disabled Connect
             // button.
-            var bluetooth = peripheral as IBoardPeripheral;
+            var boardPeripheral = peripheral as IBoardPeripheral;
 
 
-            if (bluetooth != null)
+            if (boardPeripheral != null)
             {
                 // The selection is already this board's peripheral, so the button unlinks it by
                 // pairing null.
-                if (Board.Peripheral == bluetooth)
+                if (Board.Peripheral == boardPeripheral)
                 {
                     Pairing.IsEnabled = true;
-                    Pairing.Title = unlinkEnabledText;
+                    Pairing.Title = unlinkText;
                     Pairing.IconName = ImageName.IconUnlink;
-                    Pairing.IconColor = unlickButtonIcon;
+                    Pairing.IconColor = unlinkButtonIconColor;
                     Pairing.Command = new RelayCommand(async (obj) => { await Board.PairPeripheralAsync(null); });
 
                     return;
                 }
 
                 // Paired to some other board: linking is blocked here until it is released there.
-                if (Board.Suite.IsBoardPeripheralPaired(bluetooth) == true)
+                if (Board.Suite.IsBoardPeripheralPaired(boardPeripheral) == true)
                 {
                     Pairing.IsEnabled = false;
-                    Pairing.Title = linkDisabledText;
+                    Pairing.Title = linkText;
                     Pairing.IconName = ImageName.IconUnlink;
                     Pairing.IconColor = disabledColor;
                     Pairing.Command = null;
@@ -744,15 +744,15 @@ namespace DradeTra.VM.Base
                 }
 
                 Pairing.IsEnabled = true;
-                Pairing.Title = linkDisabledText;
+                Pairing.Title = linkText;
                 Pairing.IconName = ImageName.IconLink;
-                Pairing.IconColor = linkButtonIcon;
-                Pairing.Command = new RelayCommand(async (obj) => { await Board.PairPeripheralAsync(bluetooth); });
+                Pairing.IconColor = linkButtonIconColor;
+                Pairing.Command = new RelayCommand(async (obj) => { await Board.PairPeripheralAsync(boardPeripheral); });
             }
             else
             {
                 Pairing.IsEnabled = false;
-                Pairing.Title = linkDisabledText;
+                Pairing.Title = linkText;
                 Pairing.IconName = ImageName.IconLink;
                 Pairing.IconColor = disabledColor;
                 Pairing.Command = null;
