@@ -399,8 +399,8 @@ namespace DradeTra.VM.Base
             // so there are no duplicates.
             if (!TargetEnclosuresSource.ContainsKey(enclosure.Value) || trigger.Keys.Contains(enclosure.Value)) return;
             // Zero marks a free slot. The key goes into the lowest free slot.
-            var firstFreeIndex = trigger.Keys.FindIndex(x => x == (short)0);
-            const int maxKeysNumber = 6;
+            var firstFreeIndex = trigger.Keys.FindIndex(x => x == 0);
+            const int maxKeysNumber = KeyTrigger.KeysCount;
             // Only the first six slots are used. If the key array is full, or the first free slot
             // is past the sixth, the key is silently not added.
             if (firstFreeIndex < 0 || firstFreeIndex >= maxKeysNumber) return;
@@ -431,7 +431,7 @@ namespace DradeTra.VM.Base
                 get
                 {
                     // A selected button shows its icon in opaque white whatever IconColor is.
-                    var tint = isSelected ? new Rgba(255, 255, 255, 255) : iconColor;
+                    var tint = isSelected ? Rgba.White : iconColor;
                     return imageFetcher.GetImage(iconName, tint);
                 }
             }
@@ -478,7 +478,7 @@ namespace DradeTra.VM.Base
                 {
                     if (isSelected)
                     {
-                        return new Rgba(0.733, 0.847, 0.25, 1d);
+                        return RgbaExtensions.BrandColor;
                     }
 
                     return new Rgba(1d, 1d, 0.8, 1d);
@@ -523,7 +523,7 @@ namespace DradeTra.VM.Base
 
             private readonly IImageFetcher<ImageSourceType> imageFetcher;
             private ImageName iconName;
-            private Rgba iconColor = new Rgba(0, 0, 0, 0xff);
+            private Rgba iconColor = Rgba.Black;
             private string title;
             private bool isSelected;
             private bool isEnabled = true;
