@@ -112,8 +112,7 @@ namespace DradeTra.VM.Base
             {
                 var accel = ((Board.BoardFloatVectorEventArgs)e).Value;
                 // A projection of 0.8 gives a LiveValue of 800.
-                var value = Axis.ProjectValue(accel) * 1000;
-                LiveValue = value;
+                LiveValue = Axis.ProjectValue(accel) * 1000;
             }, null);
         }
 

@@ -160,13 +160,13 @@ namespace DradeTra.VM.Base
       TitleColor = toast.Type.GetColor();
       // Each action captures its own toast, so a button removes that toast even after newer ones
       // arrive. Buttons stay null when the toast has none.
-      Buttons = toast.Buttons?.Select(x => new ToastButtonModel(x, new Action(() =>
+      Buttons = toast.Buttons?.Select(x => new ToastButtonModel(x, () =>
       {
         if (toasts.Remove(toast))
         {
           UpdateUI();
         }
-      })))
+      }))
       .ToList();
       IsVisible = true;
     }
