@@ -8,7 +8,7 @@ namespace QuateDex.BLE
         /// <summary>
         /// Returns null when Characteristics is null or no characteristic has the given uuid.
         /// </summary>
-        public static ICharacteristic GetKnownCharacteristic(this IService value, Guid characteristicUuid) => value.Characteristics?.FirstOrDefault(x => x.Uuid == characteristicUuid);
-        public static bool ContainsKnownCharacteristic(this IService value, Guid characteristicUuid) => value.GetKnownCharacteristic(characteristicUuid) != null;
+        public static ICharacteristic GetKnownCharacteristic(this IService service, Guid characteristicUuid) => service.Characteristics?.FirstOrDefault(x => x.Uuid == characteristicUuid);
+        public static bool ContainsKnownCharacteristic(this IService service, Guid characteristicUuid) => service.GetKnownCharacteristic(characteristicUuid) != null;
     }
 }
