@@ -127,12 +127,12 @@ namespace QuateDex.BLE.Winapi
             // including success, throws.
             var hr = BluetoothApis.BluetoothGATTGetCharacteristicValue(service.File, ref impl, 0,
                 IntPtr.Zero, out var size, BluetoothGattFlag.ForceReadFromDevice);
-            if (hr != HR.GetWin32HR((uint)Win32Error.ERROR_MORE_DATA))
+            if (hr != HR.GetWin32HR(Win32Error.ERROR_MORE_DATA))
             {
                 throw new BleException($"Unable to get value, {HR.GetString(hr)}");
             }
             byte[] v;
-            int offset = ((IntPtr)BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset).ToInt32();
+            int offset = BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset.ToInt32();
             // A required size no larger than the data offset means no payload, so the value
             // becomes an empty array.
             if (size > offset)
@@ -140,13 +140,13 @@ namespace QuateDex.BLE.Winapi
                 IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
                 hr = BluetoothApis.BluetoothGATTGetCharacteristicValue(service.File, ref impl, size,
                     ptr, out var size2, BluetoothGattFlag.ForceReadFromDevice);
-                if (hr != (uint)Win32Error.ERROR_SUCCESS)
+                if (hr != Win32Error.ERROR_SUCCESS)
                 {
                     System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
                     throw new BleException($"Unable to get value, {HR.GetString(hr)}");
                 }
-                int sizeOffset = ((IntPtr)BTH_LE_GATT_CHARACTERISTIC_VALUE.DataSizeOffset).ToInt32();
-                int dataOffset = ((IntPtr)BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset).ToInt32();
+                int sizeOffset = BTH_LE_GATT_CHARACTERISTIC_VALUE.DataSizeOffset.ToInt32();
+                int dataOffset = BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset.ToInt32();
                 var length = Utils.DecodeStruct<uint>(IntPtr.Add(ptr, sizeOffset));
                 // The native length is checked against the buffer. uint plus int is computed as
                 // long and cannot wrap. Example: size 12, offset 4, length 9 gives 13 > 12, which
@@ -178,7 +178,7 @@ namespace QuateDex.BLE.Winapi
             {
                 throw new BleException("Service file handle is not valid");
             }
-            int offset = ((IntPtr)BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset).ToInt32();
+            int offset = BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset.ToInt32();
 
             var structure = new BTH_LE_GATT_CHARACTERISTIC_VALUE()
             {
@@ -199,7 +199,7 @@ namespace QuateDex.BLE.Winapi
                 0, writeWithoutResponse ? BluetoothGattFlag.WriteWithoutResponse : 0);
             // Freed before hr is checked, so the buffer is released on failure too.
             System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
-            if (hr != (uint)Win32Error.ERROR_SUCCESS)
+            if (hr != Win32Error.ERROR_SUCCESS)
             {
                 throw new BleException($"Unable to set value, {HR.GetString(hr)}");
             }
@@ -215,7 +215,7 @@ namespace QuateDex.BLE.Winapi
             // count of 0 the second call is skipped and the list ends up empty.
             var hr = BluetoothApis.BluetoothGATTGetDescriptors(service.File, ref impl, 0, null, out var size,
                 BluetoothGattFlag.None);
-            if ((hr != HR.GetWin32HR((uint)Win32Error.ERROR_MORE_DATA)) && (hr != HR.GetWin32HR((uint)Win32Error.ERROR_NOT_FOUND)))
+            if ((hr != HR.GetWin32HR(Win32Error.ERROR_MORE_DATA)) && (hr != HR.GetWin32HR(Win32Error.ERROR_NOT_FOUND)))
             {
                 throw new BleException($"Unable to get descriptors, {HR.GetString(hr)}");
             }
@@ -223,7 +223,7 @@ namespace QuateDex.BLE.Winapi
             if (size > 0)
             {
                 hr = BluetoothApis.BluetoothGATTGetDescriptors(service.File, ref impl, size, buffer, out var _, BluetoothGattFlag.None);
-                if (hr != (uint)Win32Error.ERROR_SUCCESS)
+                if (hr != Win32Error.ERROR_SUCCESS)
                 {
                     throw new BleException($"Unable to get descriptors, {HR.GetString(hr)}");
                 }
@@ -264,7 +264,7 @@ namespace QuateDex.BLE.Winapi
             var ptr = Utils.AllocHGlobal<BTH_LE_GATT_DESCRIPTOR_VALUE>(value);
             var hr = BluetoothApis.BluetoothGATTSetDescriptorValue(service.File, ref descriptor, ptr, BluetoothGattFlag.None);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
-            if (hr != (uint)Win32Error.ERROR_SUCCESS)
+            if (hr != Win32Error.ERROR_SUCCESS)
             {
                 throw new BleException($"Unable to set descriptor value, {HR.GetString(hr)}");
             }
@@ -289,7 +289,7 @@ namespace QuateDex.BLE.Winapi
             var hr = BluetoothApis.BluetoothGATTRegisterEvent(service.File, BTH_LE_GATT_EVENT_TYPE.CharacteristicValueChangedEvent,
                 ptr, callback, IntPtr.Zero, out var handle, BluetoothGattFlag.None);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
-            if (hr != (uint)Win32Error.ERROR_SUCCESS)
+            if (hr != Win32Error.ERROR_SUCCESS)
             {
                 throw new BleException($"Unable to register event, {HR.GetString(hr)}");
             }
@@ -304,7 +304,7 @@ namespace QuateDex.BLE.Winapi
         {
             if (!Kernel32.IsHandleValid(valueHandle)) return;
             var valueHr = BluetoothApis.BluetoothGATTUnregisterEvent(valueHandle, BluetoothGattFlag.None);
-            if (valueHr != (uint)Win32Error.ERROR_SUCCESS)
+            if (valueHr != Win32Error.ERROR_SUCCESS)
             {
                 throw new BleException($"Unable to get value, {HR.GetString(valueHr)}");
             }
@@ -349,8 +349,8 @@ namespace QuateDex.BLE.Winapi
         private void ValueUpdated(BTH_LE_GATT_EVENT_TYPE type, IntPtr value, IntPtr context)
         {
             IntPtr ptr = Utils.DecodeStruct<BLUETOOTH_GATT_VALUE_CHANGED_EVENT>(value).CharacteristicValue;
-            int sizeOffset = ((IntPtr)BTH_LE_GATT_CHARACTERISTIC_VALUE.DataSizeOffset).ToInt32();
-            int dataOffset = ((IntPtr)BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset).ToInt32();
+            int sizeOffset = BTH_LE_GATT_CHARACTERISTIC_VALUE.DataSizeOffset.ToInt32();
+            int dataOffset = BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset.ToInt32();
             var length = Utils.DecodeStruct<uint>(IntPtr.Add(ptr, sizeOffset));
             var data = new byte[length];
             System.Runtime.InteropServices.Marshal.Copy(IntPtr.Add(ptr, dataOffset), data, 0, (int)length);
