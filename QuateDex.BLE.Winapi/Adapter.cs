@@ -80,8 +80,8 @@ namespace QuateDex.BLE.Winapi
         /// </summary>
         private void ScanTick(object state)
         {
-            var interf = DevicesList.PresentInterface(BluetoothApis.BluetoothInterfaceUuid);
-            var presented = interf.GetInterfaces();
+            var list = DevicesList.PresentInterface(BluetoothApis.BluetoothInterfaceUuid);
+            var presented = list.GetInterfaces();
             List<Device> removed = new List<Device>();
             List<Device> kept = new List<Device>();
             List<Device> added = new List<Device>();
@@ -103,8 +103,8 @@ namespace QuateDex.BLE.Winapi
                 {
                     // Equality on the interface means a device that is still present keeps its
                     // existing Device object.
-                    int r = devices.FindIndex(x => x.DeviceInterface.Equals(deviceInterface));
-                    if (r < 0)
+                    int index = devices.FindIndex(x => x.DeviceInterface.Equals(deviceInterface));
+                    if (index < 0)
                     {
                         var d = new Device(deviceInterface);
                         devices.Add(d);

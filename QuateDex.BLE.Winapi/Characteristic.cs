@@ -131,7 +131,7 @@ namespace QuateDex.BLE.Winapi
             {
                 throw new BleException($"Unable to get value, {HR.GetString(hr)}");
             }
-            byte[] v;
+            byte[] data;
             int offset = BTH_LE_GATT_CHARACTERISTIC_VALUE.DataOffset.ToInt32();
             // A required size no larger than the data offset means no payload, so the value
             // becomes an empty array.
@@ -139,7 +139,7 @@ namespace QuateDex.BLE.Winapi
             {
                 IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
                 hr = BluetoothApis.BluetoothGATTGetCharacteristicValue(service.File, ref impl, size,
-                    ptr, out var size2, BluetoothGattFlag.ForceReadFromDevice);
+                    ptr, out var _, BluetoothGattFlag.ForceReadFromDevice);
                 if (hr != Win32Error.ERROR_SUCCESS)
                 {
                     System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
@@ -156,19 +156,19 @@ namespace QuateDex.BLE.Winapi
                     System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
                     throw new BleException($"Unable to get value, received suspicious size");
                 }
-                v = new byte[length];
-                System.Runtime.InteropServices.Marshal.Copy(IntPtr.Add(ptr, dataOffset), v, 0, (int)length);
+                data = new byte[length];
+                System.Runtime.InteropServices.Marshal.Copy(IntPtr.Add(ptr, dataOffset), data, 0, (int)length);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
             }
             else
             {
-                v = new byte[0];
+                data = new byte[0];
             }
             lock (lockThis)
             {
                 // The whole array is swapped under the lock, so readers get either the old array
                 // or the new one.
-                value = v;
+                value = data;
             }
         }
 

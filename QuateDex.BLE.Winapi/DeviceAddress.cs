@@ -39,11 +39,11 @@ namespace QuateDex.BLE.Winapi
             }
 
             var result = "";
-            foreach (var fromPath in Bytes)
+            foreach (var addressByte in Bytes)
             {
                 // Each byte becomes two upper-case hex digits with no separators, so six bytes
                 // give a 12-character string.
-                result += String.Format("{0:X2}", fromPath);
+                result += String.Format("{0:X2}", addressByte);
             }
 
             return result;
