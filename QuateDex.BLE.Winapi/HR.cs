@@ -10,8 +10,7 @@ namespace QuateDex.BLE.Winapi
         /// </summary>
         public static int GetHR(uint severity, uint facility, uint code)
         {
-            var value = ((int)severity << 31) | ((int)facility << 16) | (int)code;
-            return value;
+            return ((int)severity << 31) | ((int)facility << 16) | (int)code;
         }
 
         public static int GetWin32HR(ulong x)
