@@ -59,7 +59,7 @@ namespace QuateDex.BLE.Winapi
             }
             // Disables the timer. A tick already running still finishes and may raise events after
             // this returns.
-            scanTimer.Change(-1, -1);
+            scanTimer.Change(Timeout.Infinite, Timeout.Infinite);
             IsScanning = false;
         }
 
