@@ -31,8 +31,7 @@ namespace QuateDex.BLE.Winapi
         /// <inheritdoc />
         public override string ToString()
         {
-            // Bytes is set by every constructor, so this null branch cannot be reached through the
-            // shown code.
+            // Bytes is set by every constructor, so this null branch cannot be reached.
             if (Bytes == null)
             {
                 return "";
