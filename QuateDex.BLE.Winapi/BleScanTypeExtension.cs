@@ -1,5 +1,4 @@
 using System;
-using System.Security.Principal;
 using QuateDex.BLE;
 
 namespace QuateDex.BLE.Winapi
