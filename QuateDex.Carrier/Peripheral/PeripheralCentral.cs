@@ -86,8 +86,8 @@ namespace QuateDex.Carrier.Peripheral
 
             // A device already listed as a peripheral is skipped, so repeated discovery or
             // connection events never add duplicates.
-            var i = peripherals.OfType<IPeripheralDevice>().FirstOrDefault(x => x.Device.Equals(device));
-            if (i != null)
+            var existing = peripherals.OfType<IPeripheralDevice>().FirstOrDefault(x => x.Device.Equals(device));
+            if (existing != null)
             {
                 semaphore.Release();
                 return;
@@ -125,7 +125,7 @@ namespace QuateDex.Carrier.Peripheral
                 if (collectsServices)
                     await device.DiscoverServicesAsync();
 
-                IPeripheralDevice device2 = null;
+                IPeripheralDevice peripheral = null;
                 // The first factory returning a non-null peripheral wins, so factory order sets
                 // precedence.
                 foreach (var factory in factories)
@@ -133,19 +133,19 @@ namespace QuateDex.Carrier.Peripheral
                     var res = factory.GetPeripheral(device);
                     if (res != null)
                     {
-                        device2 = res;
+                        peripheral = res;
                         break;
                     }
                 }
 
-                if (device2 != null)
+                if (peripheral != null)
                 {
-                    peripherals.Add(device2);
+                    peripherals.Add(peripheral);
                     // Released before raising the event so handlers that touch this device do not
                     // block on the semaphore.
                     released = true;
                     semaphore.Release();
-                    PeripheralsChanged?.Invoke(this, new PeripheralsEventArgs(new IPeripheralBase[] { device2 }, new IPeripheralBase[0]));
+                    PeripheralsChanged?.Invoke(this, new PeripheralsEventArgs(new IPeripheralBase[] { peripheral }, new IPeripheralBase[0]));
                 }
                 else
                 {
