@@ -311,8 +311,7 @@ namespace QuateDex.Carrier.Board
             // The value is divided by 800 and truncated to ushort: 8000 gives 10, 1000 gives 1,
             // and anything below 800 gives 0.
             var arg = BitConverter.GetBytes((ushort)(value / 800f));
-            var resp = SendRequestAsync(11, arg);
-            return resp;
+            return SendRequestAsync(11, arg);
         }
 
         /// <summary>
@@ -337,8 +336,7 @@ namespace QuateDex.Carrier.Board
 
         private BoardRegister<T> GetBoardRegister<T>(T value, ushort registerName, string propertyName, IBoardCoder<T> boardCoder)
         {
-            var resp = GetBoardRegister(value, registerName, propertyName, boardCoder, new BoardConstantAvailability(true));
-            return resp;
+            return GetBoardRegister(value, registerName, propertyName, boardCoder, new BoardConstantAvailability(true));
         }
 
         private BoardStream GetStream()
@@ -351,14 +349,12 @@ namespace QuateDex.Carrier.Board
         /// </summary>
         private async Task<byte[]> SendRequestAsync(byte name, byte[] data)
         {
-            var resp = await readWriteStream.SendRequestAsync(name, data);
-            return resp;
+            return await readWriteStream.SendRequestAsync(name, data);
         }
 
         private async Task<byte[]> SendRequestAsync(byte name)
         {
-            var resp = await readWriteStream.SendRequestAsync(name, new byte[] { });
-            return resp;
+            return await readWriteStream.SendRequestAsync(name, new byte[] { });
         }
 
         private void DecodeQuaternion(BoardStreamType streamType, byte dataSize, byte[] data)
@@ -509,8 +505,7 @@ namespace QuateDex.Carrier.Board
             var batteryLevelChar = batteryService.GetKnownCharacteristic(BoardCharacteristicUuids.BatteryLevel);
             await batteryLevelChar.ReadValueAsync();
             // Only the first byte is used. An empty value throws IndexOutOfRangeException.
-            int resp = batteryLevelChar.Value[0];
-            return resp;
+            return batteryLevelChar.Value[0];
         }
 
         #endregion
@@ -624,8 +619,8 @@ namespace QuateDex.Carrier.Board
 
                         logger.Trace($"Decoded sensors state for {Id}");
 
-                        var args2 = new BoardFloatSequenceEventArgs(streamType, sensors);
-                        StreamReceived?.Invoke(this, args2);
+                        var sensorsArgs = new BoardFloatSequenceEventArgs(streamType, sensors);
+                        StreamReceived?.Invoke(this, sensorsArgs);
                     }
                     break;
             }
