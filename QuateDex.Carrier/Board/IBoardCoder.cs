@@ -123,9 +123,9 @@ namespace QuateDex.Carrier.Board
             values[0] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 0, SensorBits));
             values[1] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 12, SensorBits));
             values[2] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 24, SensorBits));
-            // Each 64-bit half holds five 12-bit sensors, so the second half starts at bit 64.
             values[3] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 36, SensorBits));
             values[4] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 48, SensorBits));
+            // Each 64-bit half holds five 12-bit sensors, so the second half starts at bit 64.
             values[5] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 64, SensorBits));
             values[6] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 76, SensorBits));
             values[7] = UnpackSensor(Utils.ExtractUInt32Bits(arr, 88, SensorBits));
@@ -147,8 +147,7 @@ namespace QuateDex.Carrier.Board
         {
             var s = ASCIIEncoding.ASCII.GetString(bytes.TrimBytes());
 
-            var v = new FirmwareVersion(s);
-            return v;
+            return new FirmwareVersion(s);
         }
 
         public byte[] Encode(FirmwareVersion value)
@@ -163,7 +162,7 @@ namespace QuateDex.Carrier.Board
         /// Firmware at or above this version carries a repeat delay; older firmware omits it, so
         /// Decode and Encode must check the same register.
         /// </summary>
-        readonly static FirmwareVersion legacyFirmwareVersion = new FirmwareVersion(181);
+        readonly static FirmwareVersion repeatDelayFirmwareVersion = new FirmwareVersion(181);
 
         readonly IReadableRegister<FirmwareVersion> firmwareVersion;
 
@@ -180,7 +179,7 @@ namespace QuateDex.Carrier.Board
             var keys = bytes.ConvertBuffers<byte, short>(11, 12);
             var repeatDelay = 0d;
 
-            if (firmwareVersion.Value.CompareTo(legacyFirmwareVersion) >= 0)
+            if (firmwareVersion.Value.CompareTo(repeatDelayFirmwareVersion) >= 0)
                 repeatDelay = BitConverter.ToDouble(bytes, 23);
 
             return new KeyTrigger
@@ -207,7 +206,7 @@ namespace QuateDex.Carrier.Board
             // Keys must hold six values so the delay lands at byte 23, matching Decode.
             bytes.AddRange(value.Keys.ConvertBuffers<short, byte>());
 
-            if (firmwareVersion.Value.CompareTo(legacyFirmwareVersion) >= 0)
+            if (firmwareVersion.Value.CompareTo(repeatDelayFirmwareVersion) >= 0)
                 bytes.AddRange(BitConverter.GetBytes(value.RepeatDelay));
 
             return bytes.ToArray();
