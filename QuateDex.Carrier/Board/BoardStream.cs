@@ -210,8 +210,7 @@ namespace QuateDex.Carrier.Board
 			
 			if (this.RequestCharacteristic == null)
 			{
-				var requestCharacteristic = this.service.GetKnownCharacteristic(BoardCharacteristicUuids.WriteRequest);
-				this.RequestCharacteristic = requestCharacteristic;
+				this.RequestCharacteristic = this.service.GetKnownCharacteristic(BoardCharacteristicUuids.WriteRequest);
 			}
 		}
 		
